@@ -1,0 +1,35 @@
+namespace Brimerel.MIP.Reader.Domain
+{
+    public enum CalculationType
+    {
+        Average = 0,
+        AverageRate,
+        MaxRate,
+        MaxOfWell,
+        MaximumMinimum,
+        Minimum,
+        Maximum,
+        PeakSearch,
+        TimeToMaxRate,
+        TimeToMaxRateHalf,
+        TimeToChange,
+        TimeToMax,
+        TimeToMaxHalf,
+        BaselineSubtraction,
+        SelectReading,
+        SelectReadingRange,
+        StandardDeviation,
+        IgnoreReading,
+        Integral,
+        Sum,
+        RatioWithinSpectrum,
+        RatioBetweenSpectra,
+        SelectWavelengthRange,
+        SelectSingleWavelength,
+        Normalization,
+        Difference,
+        Ratio,
+        Scale,
+        Divide,
+    }
+}

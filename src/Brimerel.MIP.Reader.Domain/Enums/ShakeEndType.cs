@@ -1,0 +1,8 @@
+namespace Brimerel.MIP.Reader.Domain
+{
+    public enum ShakeEndType
+    {
+        On = 0,
+        Off,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brimerel.MIP.Reader.Domain
+{
+    public enum ShakeType
+    {
+        Continuous = 0,
+        Interval,
+        Background,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brimerel.MIP.Reader.Domain
+{
+    public enum ShakingForce
+    {
+        Low = 0,
+        Medium,
+        High,
+    }
+}
