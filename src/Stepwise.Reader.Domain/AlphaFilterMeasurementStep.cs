@@ -43,7 +43,7 @@ namespace Brimerel.MIP.Reader.Domain
             baseProperties.Add(Platform.Domain.Property.Create("Delay", this.Delay));
             baseProperties.Add(Platform.Domain.Property.Create("IntegrationTime", this.IntegrationTime));
             baseProperties.Add(Platform.Domain.Property.Create("UseSmallerAperture", this.UseSmallerAperture));
-            baseProperties.Add(Platform.Domain.Property.Create("Filters", this.Filters, isDeep: true));
+            baseProperties.Add(Platform.Domain.Property.Create("Filters", this.Filters, changeToEntityReference: true));
             return baseProperties;
         }
 
@@ -68,11 +68,11 @@ namespace Brimerel.MIP.Reader.Domain
                 diffProperties.Add(DiffProperty.Create("Delay", this.Delay, other.Delay));
                 diffProperties.Add(DiffProperty.Create("IntegrationTime", this.IntegrationTime, other.IntegrationTime));
                 diffProperties.Add(DiffProperty.Create("UseSmallerAperture", this.UseSmallerAperture, other.UseSmallerAperture));
-                diffProperties.Add(DiffProperty.Create("Filters", this.Filters, other.Filters, isDeep: true));
+                diffProperties.Add(DiffProperty.Create("Filters", this.Filters, other.Filters, changeToEntityReference: true));
             }
             else
             {
-                diffProperties.Add(DiffProperty.Create("Filters", this.Filters, (List<AlphaFilter>)null, isDeep: true));
+                diffProperties.Add(DiffProperty.Create("Filters", this.Filters, (List<AlphaFilter>)null, changeToEntityReference: true));
             }
 
             return diffProperties;

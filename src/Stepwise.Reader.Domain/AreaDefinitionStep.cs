@@ -23,7 +23,7 @@ namespace Brimerel.MIP.Reader.Domain
             IList<IProperty> baseProperties = base.Extract();
 
             baseProperties.Add(Platform.Domain.Property.Create("Type", this.Type));
-            baseProperties.Add(Platform.Domain.Property.Create("WellLocations", this.WellLocations, isDeep: true));
+            baseProperties.Add(Platform.Domain.Property.Create("WellLocations", this.WellLocations, changeToEntityReference: true));
             return baseProperties;
         }
 
@@ -52,7 +52,7 @@ namespace Brimerel.MIP.Reader.Domain
             {
                 diffProperties.Add(DiffProperty.Create("Type", this.Type, other.Type));
                 diffProperties.Add(
-                    DiffProperty.Create("WellLocations", this.WellLocations, other.WellLocations, isDeep: true));
+                    DiffProperty.Create("WellLocations", this.WellLocations, other.WellLocations, changeToEntityReference: true));
             }
 
             return diffProperties;

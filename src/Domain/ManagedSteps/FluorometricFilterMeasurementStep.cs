@@ -27,7 +27,7 @@ public class FluorometricFilterMeasurementStep : MeasurementStep,
     {
         IList<IProperty> properties = base.Extract();
         properties.Add(Property.Create("Beam", Beam));
-        properties.Add(Property.Create("FilterPairs", Filters, includeExtendedEntities: true));
+        properties.Add(Property.Create("FilterPairs", Filters, changeToEntityReference: true));
         return properties;
     }
 

@@ -22,7 +22,7 @@ public class TRFFilterMeasurementStep : MeasurementStep, IExtendedEntity<TRFFilt
     {
         IList<IProperty> properties = base.Extract();
         properties.Add(Property.Create("DynamicRange", DynamicRange));
-        properties.Add(Property.Create("Filters", Filters, includeExtendedEntities: true));
+        properties.Add(Property.Create("Filters", Filters, changeToEntityReference: true));
         return properties;
     }
 

@@ -19,7 +19,7 @@ public class TRFMultiWLMeasurementStep : TRFMeasurementStep, IExtendedEntity<TRF
     public override IList<IProperty> Extract()
     {
         IList<IProperty> properties = base.Extract();
-        properties.Add(Property.Create("Wavelengths", Wavelengths, includeExtendedEntities: true));
+        properties.Add(Property.Create("Wavelengths", Wavelengths, changeToEntityReference: true));
         return properties;
     }
 
