@@ -4,11 +4,18 @@ namespace Brimerel.MIP.Platform.Domain
   using System.Collections.Generic;
 
   /// <summary>
-  /// Base of every persisted domain object: identified by its Id.
+  /// Base of every persisted domain object: identified by its Id. Serializable, since some entities are.
   /// </summary>
+  [Serializable]
   public abstract class Entity
   {
-    public Guid Id { get; set; }
+    private Guid id;
+
+    public Guid Id
+    {
+      get { return id; }
+      set { id = value; }
+    }
   }
 
   /// <summary>

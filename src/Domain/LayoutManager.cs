@@ -1133,7 +1133,7 @@ namespace Brimerel.MIP.Reader.Domain
 
                     if (changed.SampleType != SampleType.AssayBlank)
                     {
-                        this.UpdateSample(current, changed);
+                        UpdateSample(current, changed);
                     }
                     else if (current.SampleType != SampleType.AssayBlank)
                     {
