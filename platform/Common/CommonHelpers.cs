@@ -1,6 +1,8 @@
 namespace Brimerel.MIP.Platform.Common
 {
   using System;
+  using System.Collections.Generic;
+  using System.Linq;
 
   public static class CommonHelpers
   {
@@ -24,6 +26,58 @@ namespace Brimerel.MIP.Platform.Common
     public static uint ConvertMmToInstrumentUnits(decimal mm)
     {
       return (uint)Math.Round(mm * 100, MidpointRounding.AwayFromZero);
+    }
+  
+    public static int ToCentiSeconds(TimeSpan? span, int millisecondsPerUnit)
+    {
+      return span.HasValue ? (int)(span.Value.TotalMilliseconds / millisecondsPerUnit) : 0;
+    }
+
+    public static TimeSpan? FromCentiSeconds(int centiseconds)
+    {
+      return TimeSpan.FromMilliseconds(centiseconds * 10);
+    }
+
+    /// <summary>
+    /// A square grid of points across a well, those inside the well's circle selected.
+    /// </summary>
+    public static bool[,] CreateAllPointsInsideWellSelected(int wellDiameterPointCount)
+    {
+      var grid = new bool[wellDiameterPointCount, wellDiameterPointCount];
+      for (var x = 0; x < wellDiameterPointCount; x++)
+      {
+        for (var y = 0; y < wellDiameterPointCount; y++)
+        {
+          grid[x, y] = IsInsideEllipse(x, y, wellDiameterPointCount, wellDiameterPointCount);
+        }
+      }
+
+      return grid;
+    }
+
+    /// <summary>
+    /// A square grid of points across a well, its centre point selected.
+    /// </summary>
+    public static bool[,] CreateInsideWellOrigoSelected(int wellDiameterPointCount)
+    {
+      var grid = new bool[wellDiameterPointCount, wellDiameterPointCount];
+      grid[wellDiameterPointCount / 2, wellDiameterPointCount / 2] = true;
+      return grid;
+    }
+
+    /// <summary>
+    /// Whether a point of the grid lies outside the ellipse the grid encloses.
+    /// </summary>
+    public static bool IsPointOutsideEllipse(IEnumerable<Point2D> points, int xDimension, int yDimension)
+    {
+      return points.Any(p => !IsInsideEllipse(p.X, p.Y, xDimension, yDimension));
+    }
+
+    private static bool IsInsideEllipse(int x, int y, int xDimension, int yDimension)
+    {
+      var dx = ((x + 0.5) / xDimension) - 0.5;
+      var dy = ((y + 0.5) / yDimension) - 0.5;
+      return (dx * dx) + (dy * dy) <= 0.25;
     }
   }
 }

@@ -123,9 +123,21 @@ namespace Brimerel.MIP.Platform.Domain
 
     public IEnumerable<WellLocation> GetAllWellLocations()
     {
-      return Plates.OrderBy(p => p.PlateNumber)
-        .SelectMany(p => p.Wells.Select(w => new WellLocation { Id = Guid.NewGuid(), Plate = p, Coordinate = new WellCoordinate(w.WellLocationX, w.WellLocationY) }))
-        .ToList();
+      return Plates.OrderBy(p => p.PlateNumber).SelectMany(p => p.GetWellLocations(p.Wells)).ToList();
+    }
+
+    /// <summary>
+    /// The wells with content on the first plate, or all its wells where it is empty.
+    /// </summary>
+    public IEnumerable<WellLocation> GetNonEmptyWellLocationsFromFirstPlate()
+    {
+      var plate = Plates.OrderBy(p => p.PlateNumber).FirstOrDefault();
+      return plate == null ? new List<WellLocation>() : plate.IsEmpty() ? plate.GetWellLocations(plate.Wells) : plate.GetNonEmptyWellLocations();
+    }
+
+    public bool HasBlankInAnyPlate()
+    {
+      return GetAllSamples(true).Any(s => s.SampleType == SampleType.AssayBlank);
     }
   }
 
@@ -172,6 +184,16 @@ namespace Brimerel.MIP.Platform.Domain
     public IEnumerable<Point2D> GetNonEmptyWellPositions()
     {
       return Wells.Where(w => !w.IsEmpty()).Select(w => new Point2D(w.WellLocationX, w.WellLocationY));
+    }
+
+    public IEnumerable<WellLocation> GetNonEmptyWellLocations()
+    {
+      return GetWellLocations(Wells.Where(w => !w.IsEmpty()));
+    }
+
+    internal List<WellLocation> GetWellLocations(IEnumerable<Well> wells)
+    {
+      return wells.Select(w => new WellLocation { Id = Guid.NewGuid(), Plate = this, Coordinate = new WellCoordinate(w.WellLocationX, w.WellLocationY) }).ToList();
     }
   }
 

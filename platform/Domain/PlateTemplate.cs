@@ -37,6 +37,8 @@ namespace Brimerel.MIP.Platform.Domain
 
     public decimal WellBottomDiameter { get; set; }
 
+    public decimal WellTopDiameter { get; set; }
+
     public decimal WellDepth { get; set; }
 
     public decimal PhysicalSizeZ { get; set; }
@@ -53,6 +55,11 @@ namespace Brimerel.MIP.Platform.Domain
     public uint SettleDelay { get; set; }
 
     public virtual List<InstrumentType> InstrumentTypes { get; set; }
+
+    public int GetWellCount()
+    {
+      return WellCount;
+    }
 
     public uint GetSettleDelay()
     {

@@ -20,6 +20,8 @@ namespace Brimerel.MIP.Platform.Domain
   {
     public virtual PlateLayout PlateLayout { get; set; }
 
+    public virtual Protocol Protocol { get; set; }
+
     public virtual Instrument Instrument { get; set; }
 
     public SessionState State { get; set; }

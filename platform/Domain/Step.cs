@@ -8,6 +8,11 @@ namespace Brimerel.MIP.Platform.Domain
   /// </summary>
   public abstract class Step : Entity, IExtendedEntity<Step>
   {
+    protected Step()
+    {
+      ResultFields = new List<ResultField>();
+    }
+
     public string Name { get; set; }
 
     public StepType Type { get; set; }
@@ -16,13 +21,19 @@ namespace Brimerel.MIP.Platform.Domain
 
     public virtual Step Parent { get; set; }
 
+    /// <summary>
+    /// The values the step yields for each well or sample.
+    /// </summary>
+    public List<ResultField> ResultFields { get; set; }
+
     public virtual IList<IProperty> Extract()
     {
       return new List<IProperty>
       {
         Property.Create("Name", Name),
         Property.Create("OrderNumber", OrderNumber),
-        Property.Create("Parent", Parent, false)
+        Property.Create("Parent", Parent, false),
+        Property.Create("ResultFields", ResultFields)
       };
     }
 
@@ -47,6 +58,7 @@ namespace Brimerel.MIP.Platform.Domain
         list.Add(DiffProperty.Create("Name", Name, other.Name));
         list.Add(DiffProperty.Create("OrderNumber", OrderNumber, other.OrderNumber));
         list.Add(DiffProperty.Create("Parent", Parent, other.Parent, false));
+        list.Add(DiffProperty.Create("ResultFields", ResultFields, other.ResultFields));
       }
 
       return list;
@@ -96,30 +108,6 @@ namespace Brimerel.MIP.Platform.Domain
   /// </summary>
   public abstract class ResultStep : Step, IExtendedEntity<ResultStep>
   {
-    protected ResultStep()
-    {
-      ResultFields = new List<ResultField>();
-    }
-
-    public List<ResultField> ResultFields { get; set; }
-
-    public override IList<IProperty> Extract()
-    {
-      var ret = base.Extract();
-      ret.Add(Property.Create("ResultFields", ResultFields));
-      return ret;
-    }
-
-    public IList<IDiffProperty> EntityDiff(ResultStep other)
-    {
-      var ret = base.EntityDiff(other);
-      if (other != null)
-      {
-        ret.Add(DiffProperty.Create("ResultFields", ResultFields, other.ResultFields));
-      }
-
-      return ret;
-    }
   }
 
   public static class StepDiffExtensions

@@ -60,7 +60,7 @@ namespace Brimerel.MIP.Reader.Domain
         /// </returns>
         public static bool IsPlcMeasurement(this Protocol protocol)
         {
-            return protocol.ProtocolSteps.Where(s => s.Type == StepType.FluorometricMeasurement || s.Type == StepType.PhotometricMeasurement)
+            return protocol.ProtocolSteps.Where(s => s is PhotometricMeasurementStep)
                                          .Select(s => s as PhotometricMeasurementStep)
                                          .Any(p => p.PathLenghtCorrection);
         }
