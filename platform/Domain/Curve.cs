@@ -8,11 +8,20 @@ namespace Brimerel.MIP.Platform.Domain
   /// </summary>
   public class Curve : Entity, IExtendedEntity<Curve>
   {
+    public Curve()
+    {
+      CurvePoints = new List<CurvePoint>();
+    }
+
     public string Name { get; set; }
 
     public string Description { get; set; }
 
     public DateTime CreationDate { get; set; }
+
+    public CurveType CurveType { get; set; }
+
+    public List<CurvePoint> CurvePoints { get; set; }
 
     public IList<IProperty> Extract()
     {
@@ -45,5 +54,20 @@ namespace Brimerel.MIP.Platform.Domain
 
       return list;
     }
+  }
+
+  public enum CurveType
+  {
+    StandardCurve,
+  }
+
+  /// <summary>
+  /// A standard of a saved curve: concentration and response.
+  /// </summary>
+  public class CurvePoint : Entity
+  {
+    public double X { get; set; }
+
+    public double Y { get; set; }
   }
 }

@@ -2,6 +2,7 @@ namespace Brimerel.MIP.Platform.Domain
 {
   using System;
   using System.Collections.Generic;
+  using System.Collections;
   using System.Linq;
 
   /// <summary>
@@ -44,6 +45,41 @@ namespace Brimerel.MIP.Platform.Domain
       var dx = target.X - list.Min(c => c.X);
       var dy = target.Y - list.Min(c => c.Y);
       return list.Select(c => new WellCoordinate(c.X + dx, c.Y + dy)).ToList();
+    }
+  
+    /// <summary>
+    /// Gives every entity reachable from the root a new id; a shared entity gets one.
+    /// </summary>
+    public static void ReplaceGuids(Entity root)
+    {
+      var visited = new HashSet<object>(ReferenceEqualityComparer.Instance);
+      var pending = new Stack<Entity>();
+      pending.Push(root);
+      while (pending.Count > 0)
+      {
+        var entity = pending.Pop();
+        if (entity == null || !visited.Add(entity))
+        {
+          continue;
+        }
+
+        entity.Id = Guid.NewGuid();
+        foreach (var property in entity.GetType().GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
+        {
+          var value = property.GetValue(entity);
+          if (value is Entity child)
+          {
+            pending.Push(child);
+          }
+          else if (value is IEnumerable items && !(value is string))
+          {
+            foreach (var item in items.OfType<Entity>())
+            {
+              pending.Push(item);
+            }
+          }
+        }
+      }
     }
   }
 }

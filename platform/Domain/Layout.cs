@@ -135,6 +135,16 @@ namespace Brimerel.MIP.Platform.Domain
       return plate == null ? new List<WellLocation>() : plate.IsEmpty() ? plate.GetWellLocations(plate.Wells) : plate.GetNonEmptyWellLocations();
     }
 
+    public IEnumerable<Well> GetAllWells()
+    {
+      return Plates.SelectMany(p => p.Wells).ToList();
+    }
+
+    public Dictionary<Guid, Guid> GetPlatesByWellId()
+    {
+      return Plates.SelectMany(p => p.Wells.Select(w => new { Well = w.Id, Plate = p.Id })).ToDictionary(x => x.Well, x => x.Plate);
+    }
+
     public bool HasBlankInAnyPlate()
     {
       return GetAllSamples(true).Any(s => s.SampleType == SampleType.AssayBlank);
@@ -212,8 +222,7 @@ namespace Brimerel.MIP.Platform.Domain
 
     internal Sample GetSample()
     {
-      var replicate = Replicate as ReaderReplicate;
-      return replicate != null && replicate.Contents.Count > 0 ? replicate.Contents[0] as Sample : null;
+      return Replicate?.Sample;
     }
   }
 
@@ -310,6 +319,10 @@ namespace Brimerel.MIP.Platform.Domain
 
   public class Replicate : Entity
   {
+    /// <summary>
+    /// The sample the replicate holds.
+    /// </summary>
+    public virtual Sample Sample => null;
   }
 
   /// <summary>
@@ -323,6 +336,8 @@ namespace Brimerel.MIP.Platform.Domain
     }
 
     public virtual List<Entity> Contents { get; set; }
+
+    public override Sample Sample => Contents.Count > 0 ? Contents[0] as Sample : null;
   }
 
   public static class SampleExtensions

@@ -45,6 +45,16 @@ namespace Brimerel.MIP.Platform.Domain
 
     public int WellDiameterPointCount { get; set; }
 
+    public int WellDiameterNormalBeamPointCount { get; set; }
+
+    public int WellDiameterSmallBeamPointCount { get; set; }
+
+    public bool? IsFluoroSpotEquivalentMeasurementEnabled { get; set; }
+
+    public int? WellDiameterFluoroSpotFluoroskanNormalBeamPointCount { get; set; }
+
+    public int? WellDiameterFluoroSpotFluoroskanSmallBeamPointCount { get; set; }
+
     public int? WellDiameterFluoroSpotLux5nmPointCount { get; set; }
 
     public int? WellDiameterFluoroSpotLux12nmPointCount { get; set; }

@@ -2,6 +2,7 @@ namespace Brimerel.MIP.Platform.Domain
 {
   using System;
   using System.Collections.Generic;
+  using System.Runtime.Serialization;
 
   [Flags]
   public enum SessionState
@@ -18,15 +19,107 @@ namespace Brimerel.MIP.Platform.Domain
   /// </summary>
   public class Session : Entity
   {
+    private PersistenceContainer<AuditTrailSession> _auditTrail;
+    private PersistenceContainer<SessionSignature> _signatures;
+    private string _loadedPath;
+    private uint _crc32;
+
     public virtual PlateLayout PlateLayout { get; set; }
 
     public virtual Protocol Protocol { get; set; }
 
     public virtual Instrument Instrument { get; set; }
 
+    public virtual User User { get; set; }
+
+    public virtual User ExecutedBy { get; set; }
+
+    public DateTime? ExecutionStart { get; set; }
+
     public SessionState State { get; set; }
 
+    /// <summary>
+    /// The module's view settings, serialized.
+    /// </summary>
+    public string XmlData { get; set; }
+
+    /// <summary>
+    /// The measured values; saved beside the session, not in it.
+    /// </summary>
+    public virtual List<Result> Results { get; set; }
+
+    /// <summary>
+    /// The run's log; saved beside the session, not in it.
+    /// </summary>
+    public virtual List<ExecutionLog> ExecutionLogs { get; set; }
+
+    [IgnoreDataMember]
+    public bool IsDirty { get; set; }
+
+    public bool IsExecuted => State.HasFlag(SessionState.Executed);
+
     public bool IsExecutingOrExecuted => State.HasFlag(SessionState.Executing) || State.HasFlag(SessionState.Executed);
+
+    public void SetReadOnlyFlag(bool readOnly)
+    {
+      State = readOnly ? State | SessionState.ReadOnly : State & ~SessionState.ReadOnly;
+    }
+
+    /// <summary>
+    /// The file the session was loaded from or saved to.
+    /// </summary>
+    public string GetLoadedPath()
+    {
+      return _loadedPath;
+    }
+
+    public void SetLoadedPath(string path)
+    {
+      _loadedPath = path;
+    }
+
+    /// <summary>
+    /// The checksum of the session's file when it was loaded or saved.
+    /// </summary>
+    public uint GetCrc32()
+    {
+      return _crc32;
+    }
+
+    public void SetCrc32(uint crc)
+    {
+      _crc32 = crc;
+    }
+
+    public PersistenceContainer<AuditTrailSession> GetAuditTrail()
+    {
+      return _auditTrail;
+    }
+
+    public void SetAuditTrail(PersistenceContainer<AuditTrailSession> auditTrail)
+    {
+      _auditTrail = auditTrail;
+    }
+
+    public bool HasAuditTrails()
+    {
+      return _auditTrail != null && _auditTrail.Items.Count > 0;
+    }
+
+    public PersistenceContainer<SessionSignature> GetSignatureContainer()
+    {
+      return _signatures;
+    }
+
+    public void SetSignatureContainer(PersistenceContainer<SessionSignature> signatures)
+    {
+      _signatures = signatures;
+    }
+
+    public bool HasSignatures()
+    {
+      return _signatures != null && _signatures.Items.Count > 0;
+    }
   }
 
   public enum InstrumentOption

@@ -108,6 +108,33 @@ namespace Brimerel.MIP.Platform.Domain
   /// </summary>
   public abstract class ResultStep : Step, IExtendedEntity<ResultStep>
   {
+    protected ResultStep()
+    {
+      SampleGroups = new List<SampleGroup>();
+    }
+
+    /// <summary>
+    /// The sample groups the step calculates.
+    /// </summary>
+    public virtual List<SampleGroup> SampleGroups { get; set; }
+
+    public override IList<IProperty> Extract()
+    {
+      var ret = base.Extract();
+      ret.Add(Property.Create("SampleGroups", SampleGroups, false));
+      return ret;
+    }
+
+    public IList<IDiffProperty> EntityDiff(ResultStep other)
+    {
+      var ret = base.EntityDiff(other);
+      if (other != null)
+      {
+        ret.Add(DiffProperty.Create("SampleGroups", SampleGroups, other.SampleGroups, false));
+      }
+
+      return ret;
+    }
   }
 
   public static class StepDiffExtensions

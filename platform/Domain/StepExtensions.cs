@@ -101,6 +101,14 @@ namespace Brimerel.MIP.Platform.Domain
       return Ancestors(step).FirstOrDefault(s => s.Type == type);
     }
 
+    /// <summary>
+    /// The nearest ancestor that is a measurement step, or null.
+    /// </summary>
+    public static Step GetMeasurementStepTypeAncestor(this Step step)
+    {
+      return Ancestors(step).FirstOrDefault(s => s.Type.IsMeasurementStepType());
+    }
+
     public static T GetNearestAncestor<T>(this Step step) where T : Step
     {
       return Ancestors(step).OfType<T>().FirstOrDefault();

@@ -62,12 +62,12 @@ namespace Brimerel.MIP.Reader.Domain
             {
                 if (measurementStep.IsMultipoint)
                 {
-                    if (measurementStep.Type == StepType.Absorbance)
+                    if (measurementStep.GetParentStepTypes().First() == StepType.Absorbance)
                     {
                         // get the MIN value in all plates, the first one will be picked
                         return session.PlateLayout.Plates.Min(s => s.PlateTemplate.WellDiameterPointCount);
                     }
-                    else if (measurementStep.Type == StepType.Fluorescence)
+                    else if (measurementStep.GetParentStepTypes().First() == StepType.Fluorescence)
                     {
                         var fluorometricFilterMeasurementStep = measurementStep as FluorometricFilterMeasurementStep;
                         if (fluorometricFilterMeasurementStep != null)
@@ -89,10 +89,10 @@ namespace Brimerel.MIP.Reader.Domain
                 {
                     if (measurementStep.IsFluoroSpotEquivalentMeasurement == true)
                     {
-                        if (measurementStep.Type == StepType.Absorbance)
+                        if (measurementStep.GetParentStepTypes().First() == StepType.Absorbance)
                         {
                             var absorbanceMeasurementStep = measurementStep as FluorometricMeasurementStep;
-                            if (absorbanceMeasurementStep != null && absorbanceMeasurementStep.Reading == Absorbance.Single)
+                            if (absorbanceMeasurementStep != null && absorbanceMeasurementStep.Reading == ReadingType.AbovePlate)
                             {
                                 if (absorbanceMeasurementStep.IsFluoroSpotEquivalentMeasurement.HasValue && absorbanceMeasurementStep.IsFluoroSpotEquivalentMeasurement.Value)
                                 {
@@ -103,7 +103,7 @@ namespace Brimerel.MIP.Reader.Domain
                                             // get the MIN value in all plates for which multipoint setting is enabled, the first one will be picked
                                             return session.PlateLayout.Plates.Where(p => p.PlateTemplate.IsFluoroSpotEquivalentMeasurementEnabled != null && p.PlateTemplate.IsFluoroSpotEquivalentMeasurementEnabled.Value && p.PlateTemplate.WellDiameterFluoroSpotLux5nmPointCount != null).Min(s => s.PlateTemplate.WellDiameterFluoroSpotLux5nmPointCount.Value);
                                         }
-                                        else if (absorbanceMeasurementStep.ExcitationBandwidth == BandwidthSelection.Default)
+                                        else if (absorbanceMeasurementStep.ExcitationBandwidth == BandwidthSelection.Normal)
                                         {
                                             return session.PlateLayout.Plates.Where(p => p.PlateTemplate.IsFluoroSpotEquivalentMeasurementEnabled != null && p.PlateTemplate.IsFluoroSpotEquivalentMeasurementEnabled.Value && p.PlateTemplate.WellDiameterFluoroSpotLux12nmPointCount != null).Min(s => s.PlateTemplate.WellDiameterFluoroSpotLux12nmPointCount.Value);
                                         }
@@ -119,7 +119,7 @@ namespace Brimerel.MIP.Reader.Domain
                                 }
                             }
                         }
-                        else if (measurementStep.Type == StepType.Fluorescence)
+                        else if (measurementStep.GetParentStepTypes().First() == StepType.Fluorescence)
                         {
                             var fluorometricFilterMeasurementStep = measurementStep as FluorometricFilterMeasurementStep;
                             if (fluorometricFilterMeasurementStep != null)
@@ -611,7 +611,7 @@ namespace Brimerel.MIP.Reader.Domain
                 return null;
             }
 
-            var session = GetSession(typeArray, fileZip, sc, true, true);
+            var session = GetSession(typeArray, fileZip, sc, getAuditTrails, getSignatures);
 
             if (session == null)
             {
@@ -1172,7 +1172,9 @@ namespace Brimerel.MIP.Reader.Domain
 
                     if (disabledsList.Any())
                     {
-                        sc.DisabledHash = disabledsList.DcSaveToZipFile(zFile, "Disableds.data");
+                        var disabledsText = Encoding.UTF8.GetBytes(string.Concat(disabledsList.Select(d => string.Format(CultureInfo.InvariantCulture, "{0}\r\n", d))));
+                        zFile.Entries.Add(new MemoryStream(disabledsText), "Disableds.data");
+                        sc.DisabledHash = SHA256.HashData(disabledsText);
                     }
                 }
             }

@@ -176,4 +176,130 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             Assert.True(protocol.IsNormalBeamSelected());
         }
     }
+
+    /// <summary>
+    /// Opens the rules' protected validations to the tests.
+    /// </summary>
+    internal class OpenProtocolRules : ReaderProtocolRules
+    {
+        public OpenProtocolRules(Session session) : base(session)
+        {
+        }
+
+        public bool Area(AreaDefinitionStep step, List<ValidationError> errors) => ValidateAreaStep(step, errors);
+
+        public bool Points(MeasurementStep step, List<ValidationError> errors) => ValidateMeasurementStep(step, errors);
+
+        public bool Pause(PauseStep step, List<ValidationError> errors) => ValidatePauseStep(step, errors);
+
+        public bool Shake(ShakeStep step, out ValidationError error) => ValidateMaximumShakeTimes(step, out error);
+
+        public bool Shake(KineticLoopStep step, out ValidationError error) => ValidateMaximumShakeTimes(step, out error);
+    }
+
+    public class ProtocolRulesTests
+    {
+        [Fact]
+        public void RulesDescribeThePlatesAndTheDefaultArea()
+        {
+            var session = ProtocolTests.NewSession();
+            session.PlateLayout.DefaultPlateTemplate.WellTopDiameter = 6.9m;
+            var rules = new ReaderProtocolRules(session);
+
+            Assert.Equal(96, rules.GetNumberOfWellsInPlate());
+            Assert.Equal(96, rules.GetDefaultAreaSelection().Count());
+            Assert.Equal(6.9m, rules.GetWellDiameter());
+            Assert.False(rules.IsCuvetteTemplate);
+
+            LayoutTests.Manager(session).AddSample(session.PlateLayout.Plates[0].Id, new WellCoordinate(0, 0), new List<SampleGroup>(session.PlateLayout.SampleGroups),
+                SampleType.Unknown, "S1", 1, 1, null);
+            Assert.Single(rules.GetDefaultAreaSelection());
+            session.PlateLayout.Plates.Add(new Plate { PlateTemplate = new PlateTemplate { WellCountX = 24, WellCountY = 16 } });
+            Assert.Throws<InvalidOperationException>(() => rules.GetNumberOfWellsInPlate());
+        }
+
+        [Fact]
+        public void KineticLoopTimesGiveTheEstimateAndTheIterations()
+        {
+            var session = ProtocolTests.NewSession();
+            var loop = ProtocolTests.Add(session.Protocol, new KineticLoopStep { LoopCount = 4, IterationInterval = TimeSpan.FromSeconds(30), TotalDuration = TimeSpan.FromMinutes(2) });
+            var rules = new ReaderProtocolRules(session);
+
+            Assert.True(rules.GetEstimatedTotalTime(out var estimate, loop.Id));
+            Assert.Equal(TimeSpan.FromSeconds(90), estimate);
+            Assert.True(rules.GetNumberOfKineticIterations(out var iterations, loop.Id));
+            Assert.Equal(5, iterations);
+
+            loop.IterationInterval = TimeSpan.FromMinutes(3);
+            Assert.False(rules.GetNumberOfKineticIterations(out iterations, loop.Id));
+            Assert.Equal(1, iterations);
+            loop.LoopCount = 0;
+            Assert.False(rules.GetEstimatedTotalTime(out estimate, loop.Id));
+        }
+
+        [Fact]
+        public void ADispenseOnAPlateLowerThanTheTipIsRefusedBeforeExecution()
+        {
+            var session = ProtocolTests.NewSession();
+            var rules = new ReaderProtocolRules(session);
+            var errors = new List<PreExecutionInformation>();
+            ProtocolTests.Add(session.Protocol, new DispenseStep());
+
+            Assert.True(rules.PreExecutionProtocolCheck(true, errors));
+            session.PlateLayout.DefaultPlateTemplate.PhysicalSizeZ = 10m;
+            Assert.False(rules.PreExecutionProtocolCheck(true, errors));
+
+            var error = Assert.Single(errors);
+            Assert.Equal(PreExecutionInformationType.ProtocolDispenseLowPlate, error.Type);
+            Assert.Equal(Resources.Reader_Domain.RulesErrorDispensePlateTooLow, error.Message);
+            Assert.False(new ReaderProtocolRules(new Session()).PreExecutionProtocolCheck(true, errors));
+        }
+
+        [Fact]
+        public void PathLengthCorrectionIsAllowedForPlcStepsOn96And384WellPlates()
+        {
+            var session = ProtocolTests.NewSession();
+            var plc = ProtocolTests.Add(session.Protocol, new PLCMeasurementStep());
+            var filter = ProtocolTests.Add(session.Protocol, new PhotometricFilterMeasurementStep());
+            var rules = new ReaderProtocolRules(session);
+
+            Assert.True(rules.IsPathLengthCorrectionAllowed(plc.Id));
+            Assert.False(rules.IsPathLengthCorrectionAllowed(filter.Id));
+            session.PlateLayout.DefaultPlateTemplate.WellCountX = 6;
+            Assert.False(rules.IsPathLengthCorrectionAllowed(plc.Id));
+        }
+
+        [Fact]
+        public void ProtectedValidationsReportTheFaultyProperty()
+        {
+            var session = ProtocolTests.NewSession();
+            var rules = new OpenProtocolRules(session);
+            var errors = new List<ValidationError>();
+            var area = new AreaDefinitionStep();
+            var points = new PhotometricFilterMeasurementStep { IsMultipoint = true };
+            points.SetMultiPointMeasurementGrid(5, setAllSelected: false);
+            points.WellPoints.Add(new WellGridPoint { X = 0, Y = 0 });
+
+            Assert.False(rules.Area(area, errors));
+            area.WellLocations.Add(new WellLocation { Plate = new Plate(), Coordinate = new WellCoordinate(0, 0) });
+            Assert.False(rules.Area(area, errors));
+            area.WellLocations[0].Plate = session.PlateLayout.Plates[0];
+            Assert.True(rules.Area(area, errors));
+            Assert.False(rules.Points(points, errors));
+            var single = new PhotometricFilterMeasurementStep();
+            Assert.False(rules.Points(single, errors));
+            single.SetSinglePointMeasurement();
+            Assert.True(rules.Points(single, errors));
+            Assert.False(rules.Pause(new PauseStep { UserAction = false, PauseTime = TimeSpan.FromMilliseconds(500) }, errors));
+            Assert.True(rules.Pause(new PauseStep { UserAction = true }, errors));
+            Assert.Equal(new[] { "WellLocations", "WellLocations", "WellPoints", "WellPoints", "PauseTime" }, errors.Select(e => e.Property));
+            Assert.Equal(new[] { Resources.Reader_Domain.RulesErrorAreaSelectionEmpty, Resources.Reader_Domain.RulesErrorAreaWellsNotExist }, errors.Take(2).Select(e => e.Message));
+
+            Assert.False(rules.Shake(new ShakeStep { ShakeDuration = TimeSpan.FromHours(2) }, out var error));
+            Assert.Equal("ShakeDuration", error.Property);
+            Assert.False(rules.Shake(new KineticLoopStep { ShakeOffTime = TimeSpan.FromHours(1) }, out error));
+            Assert.Equal("ShakeOffTime", error.Property);
+            Assert.True(rules.Shake(new KineticLoopStep(), out error));
+        }
+    }
 }
