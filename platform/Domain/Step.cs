@@ -68,7 +68,7 @@ namespace Brimerel.MIP.Platform.Domain
   /// <summary>
   /// A step the instrument executes.
   /// </summary>
-  public abstract class ProtocolStep : Step, IExtendedEntity<ProtocolStep>
+  public abstract class ProtocolStep : Step, IExtendedEntity<ProtocolStep>, IProtocolStep
   {
     public TimeSpan? Duration { get; set; }
 
@@ -126,6 +126,13 @@ namespace Brimerel.MIP.Platform.Domain
   }
 
   public interface IAreaStep
+  {
+  }
+
+  /// <summary>
+  /// A step the instrument executes.
+  /// </summary>
+  public interface IProtocolStep
   {
   }
 }
