@@ -79,5 +79,58 @@ namespace Brimerel.MIP.Platform.Common
       var dy = ((y + 0.5) / yDimension) - 0.5;
       return (dx * dx) + (dy * dy) <= 0.25;
     }
+
+    /// <summary>
+    /// Instrument units (1/100 mm) to millimetres.
+    /// </summary>
+    public static decimal ConvertInstrumentUnitsToMm(this uint value)
+    {
+      return value / 100m;
+    }
+
+    /// <summary>
+    /// A point's grid index (column, row) on a well's square point grid to its position from the well's centre, in
+    /// points (half points for an even count); y grows with the row. False where the index lies outside the grid.
+    /// </summary>
+    public static bool TransformCoordinates(uint wellDiameterPointCount, uint column, uint row, out double x, out double y)
+    {
+      x = 0;
+      y = 0;
+      if (column >= wellDiameterPointCount || row >= wellDiameterPointCount)
+      {
+        return false;
+      }
+
+      var centre = (wellDiameterPointCount - 1) / 2.0;
+      x = column - centre;
+      y = row - centre;
+      return true;
+    }
+
+    /// <summary>
+    /// A position from the well's centre, in whole points (y growing downwards), to its grid index, counted from the
+    /// top left or, with origoBottomLeft, from the bottom left. False where no grid point lies there.
+    /// </summary>
+    public static bool TransformCoordinates(uint wellDiameterPointCount, int x, int y, out uint column, out uint row, bool origoBottomLeft = false)
+    {
+      column = 0;
+      row = 0;
+      var centre = (wellDiameterPointCount - 1) / 2.0;
+      var gridX = x + centre;
+      var gridY = origoBottomLeft ? centre - y : y + centre;
+      if (!IsGridIndex(gridX, wellDiameterPointCount) || !IsGridIndex(gridY, wellDiameterPointCount))
+      {
+        return false;
+      }
+
+      column = (uint)gridX;
+      row = (uint)gridY;
+      return true;
+    }
+
+    private static bool IsGridIndex(double value, uint count)
+    {
+      return value >= 0 && value < count && value == Math.Floor(value);
+    }
   }
 }

@@ -70,6 +70,11 @@ namespace Brimerel.MIP.Platform.Domain
     {
       return other == null || WellCountX != other.WellCountX || WellCountY != other.WellCountY;
     }
+
+    /// <summary>
+    /// The volume a well holds, in the unit of the dispense steps' volumes.
+    /// </summary>
+    public decimal WellVolume { get; set; }
   }
 
   public class InstrumentType : Entity
