@@ -334,10 +334,10 @@ namespace Brimerel.MIP.Reader.Domain
         /// <returns>Status (OK = true or Overflow = false)</returns>
         private static bool Dispense(Dictionary<Guid, CumulativeDispenseCalculatorPlate> cumulativeVolumes, uint dispensedVolume, bool returnImmediatedly = true)
         {
-            bool status = false;
+            bool status = true;
             foreach (var entry in cumulativeVolumes)
             {
-                status = entry.Value.Dispense(dispensedVolume, returnImmediatedly);
+                status &= entry.Value.Dispense(dispensedVolume, returnImmediatedly);
                 if (!status && returnImmediatedly)
                     break;
             }
