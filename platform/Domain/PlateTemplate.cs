@@ -43,6 +43,11 @@ namespace Brimerel.MIP.Platform.Domain
 
     public decimal PhysicalSizeZ { get; set; }
 
+    /// <summary>
+    /// The volume a well holds, in the unit of the dispense steps' volumes.
+    /// </summary>
+    public decimal WellVolume { get; set; }
+
     public int WellDiameterPointCount { get; set; }
 
     public int WellDiameterNormalBeamPointCount { get; set; }
