@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using Brimerel.MIP.Platform.Domain;
 
 namespace Brimerel.MIP.Reader.Domain {
 	#region Classes
