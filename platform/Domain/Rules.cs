@@ -2,6 +2,7 @@ namespace Brimerel.MIP.Platform.Domain
 {
   using System;
   using System.Collections.Generic;
+  using System.Linq;
 
   public enum Severity
   {
@@ -55,7 +56,7 @@ namespace Brimerel.MIP.Platform.Domain
   /// <summary>
   /// The rules a module applies to the protocol of a session.
   /// </summary>
-  public abstract class ProtocolRulesBase
+  public abstract class ProtocolRulesBase : IProtocolRules
   {
     protected ProtocolRulesBase(Session session)
     {
@@ -86,6 +87,20 @@ namespace Brimerel.MIP.Platform.Domain
     /// Checks the protocol before a run; what is found goes into the list.
     /// </summary>
     public abstract bool PreExecutionProtocolCheck(bool checkPlateBeforeExecution, List<PreExecutionInformation> errors);
+
+    /// <summary>
+    /// Asks the instrument about the type of the session's first plate; null when the protocol has no steps to run.
+    /// </summary>
+    public PreExecutionCheckRequest GetPreExecutionCheckRequest(bool checkPlateBeforeExecution)
+    {
+      if (CurrentSession.Protocol.ProtocolSteps.Count == 0)
+      {
+        return null;
+      }
+
+      var plate = CurrentSession.PlateLayout.Plates.FirstOrDefault();
+      return new PreExecutionCheckRequest(plate?.PlateTemplate.Type ?? default, checkPlateBeforeExecution);
+    }
 
     public Step GetStep(Guid stepId)
     {

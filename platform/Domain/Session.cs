@@ -126,21 +126,30 @@ namespace Brimerel.MIP.Platform.Domain
   {
     Cuvette,
     Incubator,
+    GasControl,
   }
 
   /// <summary>
-  /// The description of a reader instrument: its type and the options installed.
+  /// The description of a reader instrument: its type, the options installed and their settings.
   /// </summary>
   public class Instrument : Entity
   {
+    private InstrumentExtraSettings _extraSettings;
+
     public Instrument()
     {
       InstalledOptions = new List<InstrumentOption>();
+      _extraSettings = new InstrumentExtraSettings();
     }
 
     public virtual InstrumentType InstrumentType { get; set; }
 
     public List<InstrumentOption> InstalledOptions { get; set; }
+
+    /// <summary>
+    /// The incubator's set point, in tenths of a degree Celsius; 0 when temperature control is off.
+    /// </summary>
+    public int IncubatorSetTemperature { get; set; }
 
     public bool IsCuvetteInstalled()
     {
@@ -150,6 +159,19 @@ namespace Brimerel.MIP.Platform.Domain
     public bool IsIncubatorInstalled()
     {
       return InstalledOptions.Contains(InstrumentOption.Incubator);
+    }
+
+    public bool IsGasControlInstalled()
+    {
+      return InstalledOptions.Contains(InstrumentOption.GasControl);
+    }
+
+    /// <summary>
+    /// The settings of the installed options beyond the incubator.
+    /// </summary>
+    public InstrumentExtraSettings GetExtraSettings()
+    {
+      return _extraSettings;
     }
   }
 }
