@@ -5,6 +5,7 @@ using System.Linq;
 using Brimerel.MIP.Platform.Domain;
 using Brimerel.MIP.Platform.Instrument;
 using Brimerel.MIP.Reader.Domain;
+using Brimerel.MIP.Simulation;
 
 namespace Brimerel.MIP.Reader.Example
 {
@@ -64,6 +65,16 @@ namespace Brimerel.MIP.Reader.Example
             // A QC rule for display
             var rule = new QCItem { QCSubject = QCSubject.Average, Comparison = QCComparison.Between, XFactor = QualityControlExtensionMethods.ParseVariable("Std1"), LowerLimit = "0.5", UpperLimit = "1.5" };
             Console.WriteLine($"QC rule: {rule.GetQCRuleString().Trim()}");
+
+            // The pre-execution check against the (simulated) reader: 37 degrees wanted, incubator set to 37, reading 36.8
+            session.Protocol.MonitoringTemperature = 370;
+            var reader = new SimulatedReader(new Instrument { IncubatorSetTemperature = 370 }) { ActualTemperature = 36.8m };
+            reader.Instrument.InstalledOptions.Add(InstrumentOption.Incubator);
+            var information = new List<PreExecutionInformation>();
+            var passed = new ReaderPreExecutionChecker<ReaderProtocolRules>().Run(reader, session, rules, true, information);
+            reader.ActualTemperature = 30m;
+            var warned = new ReaderPreExecutionChecker<ReaderProtocolRules>().Run(reader, session, rules, true, information);
+            Console.WriteLine($"Pre-execution check: {passed}; at 30 degrees: {warned} ({information.Single().Message})");
 
             // Save the executed session with its results and load it back
             foreach (var well in session.PlateLayout.Plates[0].Wells.Where(w => !w.IsEmpty()))
