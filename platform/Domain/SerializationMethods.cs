@@ -76,7 +76,7 @@ namespace Brimerel.MIP.Platform.Domain
     }
 
     /// <summary>
-    /// The CRC-32 of the zip's content: its entries' names and bytes, in name order.
+    /// The CRC-32 of a session file's content: the names and bytes of the parts it holds, in a fixed order.
     /// </summary>
     public static bool CalculateCrc(C1ZipFile zip, out uint crc)
     {
