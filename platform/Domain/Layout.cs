@@ -108,7 +108,7 @@ namespace Brimerel.MIP.Platform.Domain
     /// </summary>
     public IEnumerable<Sample> GetAllSamples(bool includeSpecificBlanks)
     {
-      var samples = Plates.SelectMany(p => p.Wells).Select(w => w.GetSample()).Where(s => s != null).ToList();
+      var samples = GetAllWells().Select(w => w.Replicate?.Sample).Where(s => s != null).ToList();
       if (includeSpecificBlanks)
       {
         samples.AddRange(samples.Where(s => s.SpecificBlank != null).Select(s => s.SpecificBlank).ToList());
@@ -219,11 +219,6 @@ namespace Brimerel.MIP.Platform.Domain
     {
       return Replicate == null;
     }
-
-    internal Sample GetSample()
-    {
-      return Replicate?.Sample;
-    }
   }
 
   public enum SampleType
@@ -299,7 +294,7 @@ namespace Brimerel.MIP.Platform.Domain
     {
       foreach (var p in layout.Plates.OrderBy(x => x.PlateNumber))
       {
-        var well = p.Wells.Where(w => w.GetSample()?.Id == Id).OrderBy(w => w.WellLocationY).ThenBy(w => w.WellLocationX).FirstOrDefault();
+        var well = p.Wells.Where(w => w.Replicate?.Sample?.Id == Id).OrderBy(w => w.WellLocationY).ThenBy(w => w.WellLocationX).FirstOrDefault();
         if (well != null)
         {
           plate = p;
