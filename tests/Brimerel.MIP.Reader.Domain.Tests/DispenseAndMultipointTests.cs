@@ -75,6 +75,18 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             Dispense(session, 150);
 
             Assert.True(new CumulativeDispenseCalculator(session).OverFlow);
+
+            session.Protocol = new Protocol();
+            var area = ProtocolTests.Add(session.Protocol, new AreaDefinitionStep());
+            area.WellLocations.Add(new WellLocation { Plate = session.PlateLayout.Plates[0], Coordinate = new WellCoordinate(0, 0) });
+            area.WellLocations.Add(new WellLocation { Plate = big, Coordinate = new WellCoordinate(0, 0) });
+            Dispense(session, 150, area);
+
+            Assert.True(CumulativeDispenseCalculator.IsOverflow(session));
+            Assert.True(new CumulativeDispenseCalculator(session).OverFlow);
+            session.PlateLayout.Plates[0].PlateTemplate.WellVolume = 200;
+            Assert.False(CumulativeDispenseCalculator.IsOverflow(session));
+            Assert.False(new CumulativeDispenseCalculator(session).OverFlow);
         }
 
         [Fact]

@@ -355,14 +355,14 @@ namespace Brimerel.MIP.Reader.Domain
         /// <returns>Status (OK = true or Overflow = false)</returns>
         private static bool DispenseArea(Dictionary<Guid, CumulativeDispenseCalculatorPlate> cumulativeVolumes, IEnumerable<WellLocation> area, uint dispensedVolume, bool returnImmediatedly = true)
         {
-            bool status = false;
+            bool status = true;
 
             foreach (WellLocation wellLocation in area)
             {
                 CumulativeDispenseCalculatorPlate item;
                 if (cumulativeVolumes.TryGetValue(wellLocation.Plate.Id, out item))
                 {
-                    status = item.Dispense(wellLocation.Coordinate, dispensedVolume);
+                    status &= item.Dispense(wellLocation.Coordinate, dispensedVolume);
                     if (!status && returnImmediatedly)
                         break;
                 }
