@@ -2,6 +2,7 @@ namespace Brimerel.MIP.Platform.Domain
 {
   using System;
   using System.IO;
+  using System.IO.Hashing;
   using System.Linq;
   using System.Runtime.Serialization;
   using System.Security.Cryptography;
@@ -80,25 +81,19 @@ namespace Brimerel.MIP.Platform.Domain
     /// </summary>
     public static bool CalculateCrc(C1ZipFile zip, out uint crc)
     {
-      crc = 0xFFFFFFFF;
+      var crc32 = new Crc32();
       var names = new[] { "Header.xml", "Session.xml", "Measurements.data", "Disableds.data", "Execution.log", "AuditTrail.xml", "Signatures.xml" };
       foreach (var name in names)
       {
         var entry = zip.Entries.Find(e => e.FileName == name);
         if (entry != null)
         {
-          foreach (var b in Encoding.UTF8.GetBytes(name).Concat(ReadAll(entry.OpenReader())))
-          {
-            crc ^= b;
-            for (var k = 0; k < 8; k++)
-            {
-              crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-            }
-          }
+          crc32.Append(Encoding.UTF8.GetBytes(name));
+          crc32.Append(ReadAll(entry.OpenReader()));
         }
       }
 
-      crc = ~crc;
+      crc = crc32.GetCurrentHashAsUInt32();
       return true;
     }
 
