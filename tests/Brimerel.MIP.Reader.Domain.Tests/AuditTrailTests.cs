@@ -88,6 +88,19 @@ namespace Brimerel.MIP.Reader.Domain.Tests
         }
 
         [Fact]
+        public void QcItemsAndParallelLineStepsReportEachChangeUnderTheNameExtractGivesIt()
+        {
+            var item = new QCItem { Comparison = QCComparison.Between, YFactor = "[S1]", OrderItems = { new QCOrderItem { OrderNumber = 1, Item = "S1" } } };
+            var other = new QCItem { Comparison = QCComparison.Within, YFactor = "[S2]", OrderItems = { new QCOrderItem { OrderNumber = 1, Item = "S2" } } };
+
+            Assert.Equal(new[] { "Comparison", "YFactor", "OrderItems" }, item.Diff(other).Select(d => d.Name));
+            Assert.Equal("[S1]", item.Extract().Single(p => p.Name == "YFactor").Value);
+            var step = new ParallelLineAnalysisStep { ResearchData = new ReductionStep { Id = Guid.NewGuid() } };
+            var name = Assert.Single(step.Diff(new ParallelLineAnalysisStep { ResearchData = new ReductionStep { Id = Guid.NewGuid() } })).Name;
+            Assert.Contains(step.Extract(), p => p.Name == name);
+        }
+
+        [Fact]
         public void ResourcesAreEmbedded()
         {
             Assert.Equal("Microplate", Reader_Domain.DefaultPlateName);

@@ -119,6 +119,7 @@ namespace Brimerel.MIP.Reader.Domain
                            Property.Create("QCSubject", QCSubject),
                            Property.Create("Comparison", Comparison),
                            Property.Create("XFactor", XFactor),
+                           Property.Create("YFactor", YFactor),
                            Property.Create("LowerLimit", LowerLimit),
                            Property.Create("UpperLimit", UpperLimit),
                            Property.Create("CenterPoint", CenterPoint),
@@ -164,7 +165,9 @@ namespace Brimerel.MIP.Reader.Domain
                 diffProp.Add(DiffProperty.Create("Name", Name, other.Name));
 
                 diffProp.Add(DiffProperty.Create("QCSubject", QCSubject, other.QCSubject));
+                diffProp.Add(DiffProperty.Create("Comparison", Comparison, other.Comparison));
                 diffProp.Add(DiffProperty.Create("XFactor", XFactor, other.XFactor));
+                diffProp.Add(DiffProperty.Create("YFactor", YFactor, other.YFactor));
                 diffProp.Add(DiffProperty.Create("LowerLimit", LowerLimit, other.LowerLimit));
                 diffProp.Add(DiffProperty.Create("UpperLimit", UpperLimit, other.UpperLimit));
                 diffProp.Add(DiffProperty.Create("CenterPoint", CenterPoint, other.CenterPoint));
@@ -174,11 +177,11 @@ namespace Brimerel.MIP.Reader.Domain
                 diffProp.Add(DiffProperty.Create("ColorFailed", ColorFailed, other.ColorFailed));
                 diffProp.Add(DiffProperty.Create("TextPassed", TextPassed, other.TextPassed));
                 diffProp.Add(DiffProperty.Create("TextFailed", TextFailed, other.TextFailed));
-                diffProp.Add(DiffProperty.Create("Parent", OrderItems, other.OrderItems, true));
+                diffProp.Add(DiffProperty.Create("OrderItems", OrderItems, other.OrderItems, true));
             }
             else
             {
-                diffProp.Add(DiffProperty.Create("Parent", OrderItems, null, true));
+                diffProp.Add(DiffProperty.Create("OrderItems", OrderItems, null, true));
             }
 
             return diffProp;

@@ -76,7 +76,7 @@ namespace Brimerel.MIP.Reader.Domain
             {
                 diffProp.Add(DiffProperty.Create("ConfidenceLevel", ConfidenceLevel, other.ConfidenceLevel));
                 diffProp.Add(DiffProperty.Create("ReferenceData", ReferenceData, other.ReferenceData, false));
-                diffProp.Add(DiffProperty.Create("SampleGroups", ResearchData, other.ResearchData, false));
+                diffProp.Add(DiffProperty.Create("ResearchData", ResearchData, other.ResearchData, false));
             }
 
             return diffProp;
