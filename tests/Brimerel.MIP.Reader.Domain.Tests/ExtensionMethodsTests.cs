@@ -125,5 +125,14 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             Assert.False(new FormulaVariable { Name = "_x" }.HasValidName(StepType.DeclareVariablePerPlate));
             Assert.Throws<NotImplementedException>(() => new FormulaVariable { Name = "x" }.HasValidName(StepType.Formula));
         }
+
+        [Fact]
+        public void ResultFieldIsRelevantWhenTheSourceStepHasAFieldBesideTheValue()
+        {
+            var step = new BlankSubtractionStep { ResultFields = { ResultField.Value, ResultField.Concentration } };
+
+            Assert.True(new FormulaVariable { DataSourceStep = step }.IsResultFieldRelevant());
+            Assert.False(new BlankSubtractionStep { ResultFields = { ResultField.Value } }.IsResultFieldRelevant());
+        }
     }
 }

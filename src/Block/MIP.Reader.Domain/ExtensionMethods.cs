@@ -196,7 +196,7 @@ namespace Brimerel.MIP.Reader.Domain
             // Step is relevant if it has more data than just result value
             if (step.ResultFields != null)
             {
-                return step.ResultFields.Where(f => f != ResultField.Value).Count() > 1;
+                return step.ResultFields.Where(f => f != ResultField.Value).Count() > 0;
             }
 
             return false;
