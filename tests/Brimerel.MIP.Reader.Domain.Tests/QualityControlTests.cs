@@ -53,9 +53,9 @@ namespace Brimerel.MIP.Reader.Domain.Tests
         // Values needed for Between, GreaterThan, LessThan and Within (or their inclusive forms).
         [Theory]
         [InlineData(AllSamples, false, "LU L U CD")]
-        [InlineData(Average, true, "XLU XL XU CD")]
+        [InlineData(Average, true, "XLU XL XU XCD")]
         [InlineData(Value, false, "XLU XL XU XCD")]
-        [InlineData(Difference, true, "XYLU XYL XYU CD")]
+        [InlineData(Difference, true, "XYLU XYL XYU XYCD")]
         [InlineData(R2, false, "R R R R")]
         public void RuleIsCompleteOnlyWithEveryValueItsSubjectAndComparisonNeed(QCSubject subject, bool inclusive, string needs)
         {

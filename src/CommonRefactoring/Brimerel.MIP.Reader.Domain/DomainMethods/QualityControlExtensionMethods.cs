@@ -178,7 +178,7 @@ namespace Brimerel.MIP.Reader.Domain
 
                     if (item.Comparison == QCComparison.Within || item.Comparison == QCComparison.WithinInclusive)
                     {
-                        return !string.IsNullOrEmpty(item.CenterPoint) && !string.IsNullOrEmpty(item.MaxDeviation);
+                        return !string.IsNullOrEmpty(item.XFactor) && !string.IsNullOrEmpty(item.CenterPoint) && !string.IsNullOrEmpty(item.MaxDeviation);
                     }
 
                     return !string.IsNullOrEmpty(item.XFactor) && !string.IsNullOrEmpty(item.UpperLimit);
@@ -215,7 +215,7 @@ namespace Brimerel.MIP.Reader.Domain
 
                     if (item.Comparison == QCComparison.Within || item.Comparison == QCComparison.WithinInclusive)
                     {
-                        return !string.IsNullOrEmpty(item.CenterPoint) && !string.IsNullOrEmpty(item.MaxDeviation);
+                        return !string.IsNullOrEmpty(item.XFactor) && !string.IsNullOrEmpty(item.YFactor) && !string.IsNullOrEmpty(item.CenterPoint) && !string.IsNullOrEmpty(item.MaxDeviation);
                     }
                     return !string.IsNullOrEmpty(item.XFactor) && !string.IsNullOrEmpty(item.YFactor) && !string.IsNullOrEmpty(item.UpperLimit);
 
