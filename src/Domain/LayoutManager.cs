@@ -1975,6 +1975,7 @@ namespace Brimerel.MIP.Reader.Domain
             }
 
             this._allSamples.Remove(current);
+            this._allSamples.Remove(current.SpecificBlank);
             if (_sampleTopLefts.ContainsKey(current.Id))
             {
 #pragma warning disable CA1806 // Do not ignore method results

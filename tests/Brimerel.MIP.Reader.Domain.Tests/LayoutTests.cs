@@ -158,6 +158,7 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             var blank = manager.GetSample(plateId, new WellCoordinate(1, 0));
             Assert.Equal(SampleType.AssayBlank, blank.SampleType);
             Assert.DoesNotContain(sample, manager.Samples);
+            Assert.DoesNotContain(sample.SpecificBlank, manager.Samples);
             Assert.Same(blank, manager.GetSample(plateId, new WellCoordinate(11, 7)));
         }
 
