@@ -134,12 +134,10 @@ namespace Brimerel.MIP.Platform.Domain
   /// </summary>
   public class Instrument : Entity
   {
-    private InstrumentExtraSettings _extraSettings;
-
     public Instrument()
     {
       InstalledOptions = new List<InstrumentOption>();
-      _extraSettings = new InstrumentExtraSettings();
+      ExtraSettings = new InstrumentExtraSettings();
     }
 
     public virtual InstrumentType InstrumentType { get; set; }
@@ -167,11 +165,13 @@ namespace Brimerel.MIP.Platform.Domain
     }
 
     /// <summary>
-    /// The settings of the installed options beyond the incubator.
+    /// The settings of the installed options beyond the incubator; a property, so that copies and session files keep them.
     /// </summary>
+    public InstrumentExtraSettings ExtraSettings { get; set; }
+
     public InstrumentExtraSettings GetExtraSettings()
     {
-      return _extraSettings;
+      return ExtraSettings;
     }
   }
 }

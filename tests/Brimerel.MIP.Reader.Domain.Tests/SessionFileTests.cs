@@ -167,6 +167,7 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             var stepId = session.Protocol.ProtocolSteps[0].Id;
             xml.StepGridSettings[stepId] = new Dictionary<Guid, SessionXmlModel> { [stepId] = new SessionXmlModel { ExportFile = "a.xlsx" } };
             session.SetXmlData(xml);
+            session.Instrument.GetExtraSettings().GasControlCarbonDioxideLevel = 5m;
 
             var clone = session.CloneSession();
             var withResults = session.CloneWithResults();
@@ -174,6 +175,7 @@ namespace Brimerel.MIP.Reader.Domain.Tests
 
             Assert.Equal(session.Protocol.ProtocolSteps[0].Id, clone.Protocol.ProtocolSteps[0].Id);
             Assert.Null(clone.Results);
+            Assert.Equal(5m, clone.Instrument.GetExtraSettings().GasControlCarbonDioxideLevel);
             Assert.Same(withResults.Protocol.ProtocolSteps[0], withResults.Results[0].ProtocolStep);
             Assert.True(withResults.HasAuditTrails());
             var newStepId = renewed.Protocol.ProtocolSteps[0].Id;
