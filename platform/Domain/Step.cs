@@ -125,6 +125,18 @@ namespace Brimerel.MIP.Platform.Domain
       return ret;
     }
 
+    public override IList<IDiffProperty> Diff(IExtendedEntity other)
+    {
+      if (other != null && !(other is ResultStep))
+      {
+        throw new ArgumentException(
+          $"Parameter type {other.GetType().Name} is not supported, {typeof(ResultStep).Name} required.",
+          nameof(other));
+      }
+
+      return EntityDiff(other as ResultStep);
+    }
+
     public IList<IDiffProperty> EntityDiff(ResultStep other)
     {
       var ret = base.EntityDiff(other);
