@@ -43,7 +43,7 @@ namespace Brimerel.MIP.Reader.Domain
         /// <returns>True if the dispensed volume overflows a well</returns>
         public static bool IsOverflow(Session session, uint limit = 100u)
         {
-            return CalculateOverFlow(session, limit, out var n, returnImmediatedly: true);
+            return CalculateOverFlow(session, limit, out _, returnImmediatedly: true);
         }
 
         /// <summary>
@@ -55,11 +55,10 @@ namespace Brimerel.MIP.Reader.Domain
         {
             bool ret = false;
             List<Step> steps = new List<Step>();
-            List<ProtocolStep> pss = new List<ProtocolStep>();
             
             session.Protocol.GetChildren(parentStep, steps, true, true, false);
 
-            if (steps.ConvertAll(x => (ProtocolStep)x).Where(x => x.Type == StepType.Dispense).Count() > limit)
+            if (steps.Where(x => x.Type == StepType.Dispense).Count() > limit)
             {
                 ret = true;
             }

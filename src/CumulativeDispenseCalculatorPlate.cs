@@ -142,11 +142,11 @@ namespace Brimerel.MIP.Reader.Domain
             _plateId = plate.Id;
             _maxFillPercent = maxFillPercent;
 
-            PlateTemplate tmp = plate.PlateTemplate;            
-            WellVolume = (uint)tmp.WellVolume;
+            PlateTemplate template = plate.PlateTemplate;            
+            WellVolume = (uint)template.WellVolume;
             MaxFillPercent = maxFillPercent;
-            WellCountX = tmp.WellCountX;
-            WellCountY = tmp.WellCountY;
+            WellCountX = template.WellCountX;
+            WellCountY = template.WellCountY;
             _wells = new uint?[WellCountX, WellCountY];            
             _selection = new bool?[WellCountX, WellCountY];
                         

@@ -348,10 +348,10 @@ namespace Brimerel.MIP.Reader.Domain
         public override Guid AddSampleGroup(string name)
         {
             var result = default(Guid);
-            var g = new SampleGroup() { Id = Guid.NewGuid(), Name = name };
-            if (this.AddSampleGroup(g))
+            var sampleGroup = new SampleGroup() { Id = Guid.NewGuid(), Name = name };
+            if (this.AddSampleGroup(sampleGroup))
             {
-                result = g.Id;
+                result = sampleGroup.Id;
             }
 
             return result;
@@ -831,7 +831,7 @@ namespace Brimerel.MIP.Reader.Domain
                 throw new ArgumentOutOfRangeException("Startpoint or endpoint is null");
             }
 
-            if (sampleGroups == null || sampleGroups.ToList().Count == 0)
+            if (sampleGroups == null || sampleGroups.Count == 0)
             {
                 throw new ArgumentOutOfRangeException("Got to have at least one sample group");
             }
@@ -1586,10 +1586,10 @@ namespace Brimerel.MIP.Reader.Domain
 
         private static Sample GetSample(Replicate replicate)
         {
-            var replicateLevel = replicate as ReaderReplicate;
-            if (replicateLevel != null && replicateLevel.Contents != null && replicateLevel.Contents.Count > 0)
+            var readerReplicate = replicate as ReaderReplicate;
+            if (readerReplicate != null && readerReplicate.Contents != null && readerReplicate.Contents.Count > 0)
             {
-                return replicateLevel.Contents[0] as Sample;
+                return readerReplicate.Contents[0] as Sample;
             }
 
             return null;
@@ -2181,15 +2181,15 @@ namespace Brimerel.MIP.Reader.Domain
         private IEnumerable<Well> EnsureConsistencyAfterDeleteReplicates(IEnumerable<Guid> deletedSpecificBlanks, IEnumerable<Guid> affectedSamples)
         {
             var deletedWells = new List<Well>();
-            var wellsToRemove = new HashSet<Guid>();
+            var sampleIdsToRemove = new HashSet<Guid>();
 
-            var guids = new HashSet<Guid>(deletedSpecificBlanks);
+            var specificBlankIds = new HashSet<Guid>(deletedSpecificBlanks);
 
             // Find parent samples for deleted specific blanks
-            if (guids.Count > 0)
+            if (specificBlankIds.Count > 0)
             {
-                var parents = this.GetSpecificBlankParentIdsFromCache(guids);
-                wellsToRemove.UnionWith(parents);
+                var parents = this.GetSpecificBlankParentIdsFromCache(specificBlankIds);
+                sampleIdsToRemove.UnionWith(parents);
             }
 
             if (affectedSamples.Any())
@@ -2199,29 +2199,29 @@ namespace Brimerel.MIP.Reader.Domain
 
                 if (deletedSamples.Count > 0)
                 {
-                    wellsToRemove.UnionWith(deletedSamples);
+                    sampleIdsToRemove.UnionWith(deletedSamples);
                     var specificBlanks = this.GetSpecificBlankIdsFromCache(deletedSamples);
                     if (specificBlanks.Any())
                     {
-                        wellsToRemove.UnionWith(specificBlanks);
+                        sampleIdsToRemove.UnionWith(specificBlanks);
                     }
                 }
             }
 
-            if (wellsToRemove.Count > 0)
+            if (sampleIdsToRemove.Count > 0)
             {
-                var affectedWells = this.DeleteSamplesFromWells(wellsToRemove);
+                var affectedWells = this.DeleteSamplesFromWells(sampleIdsToRemove);
                 deletedWells.AddRange(affectedWells);
             }
 
-            if (wellsToRemove.Count > 0 || guids.Count > 0)
+            if (sampleIdsToRemove.Count > 0 || specificBlankIds.Count > 0)
             {
-                if (guids.Count > 0)
+                if (specificBlankIds.Count > 0)
                 {
-                    wellsToRemove.UnionWith(guids);
+                    sampleIdsToRemove.UnionWith(specificBlankIds);
                 }
 
-                this.DeleteSamplesFromCache(wellsToRemove);
+                this.DeleteSamplesFromCache(sampleIdsToRemove);
             }
 
             return deletedWells;

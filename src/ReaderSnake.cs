@@ -8,8 +8,8 @@ namespace Brimerel.MIP.Reader.Domain
   {
     public static IEnumerable<Point2D> OrderByMovement(MovementType movement, IEnumerable<Point2D> source)
     {
-      var hexMask = BoolArrayToHexMaskConverter.PointSequenceToBoolArray(source);
-      return OrderByMovement(movement, hexMask);
+      var mask = BoolArrayToHexMaskConverter.PointSequenceToBoolArray(source);
+      return OrderByMovement(movement, mask);
     }
 
     public static IEnumerable<Point2D> OrderByMovement(MovementType movement, bool[,] array)
