@@ -72,7 +72,7 @@ namespace Brimerel.MIP.Reader.Domain
             }
             else
             {
-                diffProperties.Add(DiffProperty.Create("Filters", this.Filters, (List<AlphaFilter>)null, changeToEntityReference: true));
+                diffProperties.Add(DiffProperty.Create("Filters", this.Filters, null, changeToEntityReference: true));
             }
 
             return diffProperties;

@@ -26,9 +26,7 @@ namespace Brimerel.MIP.Reader.Domain
 
         public IList<IDiffProperty> EntityDiff(AverageSDCVStep other)
         {
-            var result = base.EntityDiff(other);
-
-            return result;
+            return base.EntityDiff(other);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace Brimerel.MIP.Reader.Domain
 
         public IList<IDiffProperty> EntityDiff(BlankSubtractionStep other)
         {
-            var baseResult = base.EntityDiff(other);
-            return baseResult;
+            return base.EntityDiff(other);
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Brimerel.MIP.Reader.Domain
                 result.Add(DiffProperty.Create("CutOffLimits", this.CutOffLimits, other.CutOffLimits, true));
             }
             else
-                result.Add(DiffProperty.Create("CutOffLimits", this.CutOffLimits, (List<CutoffLimit>)null, true));
+                result.Add(DiffProperty.Create("CutOffLimits", this.CutOffLimits, null, true));
             return result;
         }
     }

@@ -110,7 +110,7 @@ namespace Brimerel.MIP.Reader.Domain
             }
             else
             {
-                result.Add(DiffProperty.Create("GraphSettings", this.GraphSettings, (List<CurveFitGraphSetting>)null, true));
+                result.Add(DiffProperty.Create("GraphSettings", this.GraphSettings, null, true));
             }
             return result;
         }

@@ -408,14 +408,14 @@ namespace Brimerel.MIP.Reader.Domain
             }
 
             var tokens = rule.Split('|');
-            bool replacedComparison = true;
+            bool beforeComparison = true;
 
             foreach (var token in tokens)
             {
                 switch (token)
                 {
                     case "2":
-                        replacedComparison = false;
+                        beforeComparison = false;
                         sb.Append(Resources.Reader_Domain.ResourceManager.GetString(qcItem.Comparison.ToString()));
                         break;
                     case "3":
@@ -434,7 +434,7 @@ namespace Brimerel.MIP.Reader.Domain
                         sb.Append($"{r2}");
                         break;
                     default:
-                        if (!replacedComparison)
+                        if (!beforeComparison)
                         {
                             sb.Append(token);
                         }
@@ -442,7 +442,7 @@ namespace Brimerel.MIP.Reader.Domain
                         break;
                 }
 
-                if (!replacedComparison)
+                if (!beforeComparison)
                 {
                     sb.Append(' ');
                 }
@@ -473,14 +473,13 @@ namespace Brimerel.MIP.Reader.Domain
         }
 
         /// <summary>
-        /// Given The QC item type and QC Comparison, figures out which formatting string from Resources_Reader_Domain.resx should be used.
+        /// Given The QC item type and QC Comparison, figures out which formatting string from Reader.Domain.resx should be used.
         /// </summary>
         /// <param name="qcItem">The QCItem that we're examining.</param>
         /// <returns>The format string used by the QC rule output.</returns>
         public static string GetQCRuleTemplate(this QCItem qcItem)
         {
-            var tempStr = QualityControlExtensionMethods.GetQCRuleTemplate(qcItem.QCSubject, qcItem.Comparison);
-            return GetRuleTemplateString(tempStr);
+            return GetRuleTemplateString(QualityControlExtensionMethods.GetQCRuleTemplate(qcItem.QCSubject, qcItem.Comparison));
         }
 
         /// <summary>
