@@ -17,12 +17,12 @@ namespace Brimerel.MIP.Reader.Domain
         public enum RuleTemplate
         {
             /// <summary>
-            /// X(n) Between Lower UpperLimit and Upper UpperLimit
+            /// X(n) Between Lower Limit and Upper Limit
             /// </summary>
             Template1,
 
             /// <summary>
-            /// X(n) Greater than Lower UpperLimit
+            /// X(n) Greater than Lower Limit
             /// </summary>
             Template2,
 
@@ -37,7 +37,7 @@ namespace Brimerel.MIP.Reader.Domain
             Template4,
 
             /// <summary>
-            /// ABs(X(n) - Y(n)) Between Lower UpperLimit and Upper UpperLimit 
+            /// ABs(X(n) - Y(n)) Between Lower Limit and Upper Limit 
             /// </summary>
             Template5,
 
@@ -52,12 +52,12 @@ namespace Brimerel.MIP.Reader.Domain
             Template7,
 
             /// <summary>
-            /// Between Lower UpperLimit and Upper UpperLimit of All Samples
+            /// Between Lower Limit and Upper Limit of All Samples
             /// </summary>
             Template8,
 
             /// <summary>
-            /// Greater Than Lower UpperLimit of All Samples
+            /// Greater Than Lower Limit of All Samples
             /// </summary>
             Template9,
 
@@ -67,7 +67,7 @@ namespace Brimerel.MIP.Reader.Domain
             Template10,
 
             /// <summary>
-            /// X(n) Less Than Upper UpperLimit
+            /// X(n) Less Than Upper Limit
             /// </summary>
             Template11,
 
@@ -77,12 +77,12 @@ namespace Brimerel.MIP.Reader.Domain
             Template12,
 
             /// <summary>
-            /// Less Than Upper UpperLimit of All Samples
+            /// Less Than Upper Limit of All Samples
             /// </summary>
             Template13,
 
             /// <summary>
-            /// X(n) R2 Greater than Lower UpperLimit
+            /// X(n) R2 Greater than Lower Limit
             /// </summary>
             Template14,
         }
