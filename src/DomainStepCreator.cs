@@ -57,12 +57,12 @@ namespace Brimerel.MIP.Reader.Domain
                     ((PLCMeasurementStep)step).Wavelengths.Add(new PhotometricWavelength
                     {
                         Id = Guid.NewGuid(),
-                        Wavelength = 900
+                        Wavelength = ReaderCommonConstants.PLC_MEASUREMENT_WAVELENGTH_LOWER_NM
                     });
                     ((PLCMeasurementStep)step).Wavelengths.Add(new PhotometricWavelength
                     {
                         Id = Guid.NewGuid(),
-                        Wavelength = 975
+                        Wavelength = ReaderCommonConstants.PLC_MEASUREMENT_WAVELENGTH_HIGHER_NM
                     });
                     break;
                 default:

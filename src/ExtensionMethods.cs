@@ -76,9 +76,9 @@ namespace Brimerel.MIP.Reader.Domain
                         }
                         else
                         {
-                            double iteration = 10; // Something dummy if interval is not given
+                            double defaultIntervalSeconds = 10; // Something dummy if interval is not given
 
-                            loopCount = Convert.ToInt32(loop.TotalDuration.Value.TotalMilliseconds / (iteration * 1000));
+                            loopCount = Convert.ToInt32(loop.TotalDuration.Value.TotalMilliseconds / (defaultIntervalSeconds * 1000));
                         }
 
                         if (loopCount <= 0)
@@ -511,8 +511,8 @@ namespace Brimerel.MIP.Reader.Domain
                     break;
                 case StepType.PhotometricMultiWavelength:
                 case StepType.Photometric:
-                    PhotometricMultiWavelengthMeasurementStep photoSpecx = (PhotometricMultiWavelengthMeasurementStep)step;
-                    excitationWavelengths = photoSpecx.Wavelengths != null ? photoSpecx.Wavelengths.OrderBy(o => o.Wavelength).Select(x => x.Wavelength).ToList() : new List<int>();
+                    PhotometricMultiWavelengthMeasurementStep photoMulti = (PhotometricMultiWavelengthMeasurementStep)step;
+                    excitationWavelengths = photoMulti.Wavelengths != null ? photoMulti.Wavelengths.OrderBy(o => o.Wavelength).Select(x => x.Wavelength).ToList() : new List<int>();
                     break;
                 case StepType.FluorometricMultiWavelength:
                     FluorometricMultiWLMeasurementStep fluoMulti = (FluorometricMultiWLMeasurementStep)step;
@@ -638,11 +638,11 @@ namespace Brimerel.MIP.Reader.Domain
         {
             bool isAllowed = false;
 
-            List<Step> callingSteps = new List<Step>();
+            List<Step> childSteps = new List<Step>();
 
-            session.Protocol.GetChildren(step, callingSteps, true, true, false);
+            session.Protocol.GetChildren(step, childSteps, true, true, false);
 
-            int measurementCount = callingSteps.ConvertAll(x => (ProtocolStep)x).Where(x => x.IsMeasurementStep()).Count();
+            int measurementCount = childSteps.Where(x => x.IsMeasurementStep()).Count();
 
             if (measurementCount > limit)
             {
@@ -714,7 +714,6 @@ namespace Brimerel.MIP.Reader.Domain
 
         public static bool IsValid(this DispenserTipPosition positionInStep, InstrumentTipPosition positionInInstrument, bool acceptDefaults = true)
         {
-            bool isValid = false;
             if (positionInStep == DispenserTipPosition.left)
             {
                 if (positionInInstrument == InstrumentTipPosition.left)
@@ -754,7 +753,7 @@ namespace Brimerel.MIP.Reader.Domain
                 }
             }
 
-            return isValid;
+            return false;
         }
 
         #endregion
@@ -1001,7 +1000,7 @@ namespace Brimerel.MIP.Reader.Domain
 
         public static IList<TRFFilterPair> GetFilters(this TRFFilterMeasurementStep step)
         {
-            if (step.Filters.Count > 0 && (((IList<TRFFilterPair>)step.Filters).First()).EmissionFilter != null)
+            if (step.Filters.Count > 0 && step.Filters.First().EmissionFilter != null)
             {
                 return step.Filters.OrderBy(p => p.EmissionFilter.FilterPosition).ToList();
             }
@@ -1226,8 +1225,7 @@ namespace Brimerel.MIP.Reader.Domain
 
         private static DateTime? DateTimeFromCentiSeconds(int centiseconds)
         {
-            DateTime baseTime = PlatformCommonConst.DATETIME_MIN;
-            return baseTime.AddMilliseconds(centiseconds * 10);
+            return PlatformCommonConst.DATETIME_MIN.AddMilliseconds(centiseconds * 10);
         }
 
         private static TimeSpan? FromCentiSeconds(int centiseconds)

@@ -26,23 +26,23 @@ namespace Brimerel.MIP.Reader.Domain
 
             var lastProtocolStep = protocol.GetLastProtocolStep();
 
-            bool isTheLoopLeftLoopRightLast = true;
+            bool addLastPlcStep = true;
             if (lastProtocolStep.Type == StepType.BracketLoopRight)
             {
-                isTheLoopLeftLoopRightLast = false;
+                addLastPlcStep = false;
             }
             // For each anchor, add a PLC Measurement step before the anchor step
             foreach (var plcMeasurementAnchor in plcMeasurementAnchorSteps)
             {
                 var plcMeasurementStep = creator.CreateProtocolStep(StepType.PLCMeasurement);
 
-                protocol.ProtocolSteps.Add((ProtocolStep)plcMeasurementStep);
+                protocol.ProtocolSteps.Add(plcMeasurementStep);
                 
                 protocol.MoveBefore(plcMeasurementStep, plcMeasurementAnchor.Parent, plcMeasurementAnchor);
             }
 
             // Add one more PLC Measurement step to the protocol.
-            if (isTheLoopLeftLoopRightLast)
+            if (addLastPlcStep)
             {
                 var plcMeasurementStep = creator.CreateProtocolStep(StepType.PLCMeasurement);
 
@@ -109,9 +109,9 @@ namespace Brimerel.MIP.Reader.Domain
         /// <returns>Tuple with PlcMeasurement Steps or (Null,Null).</returns>
         public static Tuple<PLCMeasurementStep, PLCMeasurementStep> FindAssociatedPlcMeasurementSteps(this Protocol protocol, Guid photoId)
         {
-            var shifty = protocol.SearchBracket(photoId,StepType.PLCMeasurement);
+            var bracket = protocol.SearchBracket(photoId,StepType.PLCMeasurement);
 
-            return new Tuple<PLCMeasurementStep, PLCMeasurementStep>(shifty.Item1 as PLCMeasurementStep, shifty.Item2 as PLCMeasurementStep);
+            return new Tuple<PLCMeasurementStep, PLCMeasurementStep>(bracket.Item1 as PLCMeasurementStep, bracket.Item2 as PLCMeasurementStep);
         }
        
         /// <summary>
@@ -131,10 +131,10 @@ namespace Brimerel.MIP.Reader.Domain
                 // find all other children of the parent
                 IList<Step> parentChildSteps = protocol.GetSisters(dispenseStep).ToList();
 
-                int loops = parentChildSteps.Where(s => s.Type == StepType.DispenseCmdStep).Count();
+                int dispenseStepCount = parentChildSteps.Where(s => s.Type == StepType.DispenseCmdStep).Count();
 
                 // we need a single iteration to do the check
-                if (loops == 1)
+                if (dispenseStepCount == 1)
                 {
                     DispenseStep dispense = parentChildSteps.FirstOrDefault(f => f.Type == StepType.DispenseCmdStep) as DispenseStep;
 
@@ -265,8 +265,7 @@ namespace Brimerel.MIP.Reader.Domain
             foreach (var leftBracket in leftBrackets)
             {
                 // recursively process all sub-loops
-                bool status = protocol.RecursiveOrderDispenseSteps(leftBracket as Step);
-                protocolChanged |= status;
+                protocolChanged |= protocol.RecursiveOrderDispenseSteps(leftBracket);
             }
             return protocolChanged;
         }
@@ -286,8 +285,7 @@ namespace Brimerel.MIP.Reader.Domain
                 protocol.GetChildren(step, children);
 
                 // order them
-                bool status = OrderDispenseSteps(children);
-                protocolChanged |= status;
+                protocolChanged |= OrderDispenseSteps(children);
 
                 // now for each found control step inside the current sandwich
                 // check for more loops and recurse down
@@ -295,8 +293,7 @@ namespace Brimerel.MIP.Reader.Domain
                 {
                     if (child.Type.IsControlStepType())
                     {
-                        status = protocol.RecursiveOrderDispenseSteps(child);
-                        protocolChanged |= status;
+                        protocolChanged |= protocol.RecursiveOrderDispenseSteps(child);
                     }
                 }
             }

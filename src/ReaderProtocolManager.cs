@@ -46,9 +46,9 @@ namespace Brimerel.MIP.Reader.Domain
                             {
                                 if (sisterId == default)
                                 {
-                                    var lastSisterStep = sistersToBe.First() as DispenseStep;
-                                    if (lastSisterStep != null &&
-                                        lastSisterStep.MeasurementIteration < dispenseStep.MeasurementIteration)
+                                    var firstSisterStep = sistersToBe.First() as DispenseStep;
+                                    if (firstSisterStep != null &&
+                                        firstSisterStep.MeasurementIteration < dispenseStep.MeasurementIteration)
                                     {
                                         canMove = false; // cannot be dropped before a lower iteration step
                                     }
@@ -121,8 +121,7 @@ namespace Brimerel.MIP.Reader.Domain
                         }
                         else
                         {
-                            var dispense = step as DispenseStep;
-                            canMove = IsValidDestination(sistersToBe, dispense, sisterId, digitalSpotting);
+                            canMove = IsValidDestination(sistersToBe, step as DispenseStep, sisterId, digitalSpotting);
                         }
                     }
                 }

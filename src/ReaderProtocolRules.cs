@@ -88,8 +88,8 @@ namespace Brimerel.MIP.Reader.Domain
             {
                 if ( step.Type == StepType.PathLengthCorrection || step.Type == StepType.PreMeasurementPlcSequence )
                 {
-                    var pl = CurrentSession != null ? CurrentSession.PlateLayout : null;
-                    var template = pl != null ? pl.DefaultPlateTemplate : null;
+                    var plateLayout = CurrentSession != null ? CurrentSession.PlateLayout : null;
+                    var template = plateLayout != null ? plateLayout.DefaultPlateTemplate : null;
                     if ( template == null )
                     {
                         return false;
@@ -140,10 +140,8 @@ namespace Brimerel.MIP.Reader.Domain
                 return false;
             }
 
-            double totalMilliSec = step.TotalDuration.Value.TotalMilliseconds;
-            double intervalMilliSec = step.IterationInterval.Value.TotalMilliseconds;
-            int totalInMs = Convert.ToInt32(totalMilliSec);
-            int intervalInMs = Convert.ToInt32(intervalMilliSec);
+            int totalInMs = Convert.ToInt32(step.TotalDuration.Value.TotalMilliseconds);
+            int intervalInMs = Convert.ToInt32(step.IterationInterval.Value.TotalMilliseconds);
 
             if ( intervalInMs == 0 )
             {
@@ -171,11 +169,11 @@ namespace Brimerel.MIP.Reader.Domain
             if ( CurrentSession != null && CurrentSession.Protocol != null && CurrentSession.PlateLayout != null && CurrentSession.PlateLayout.DefaultPlateTemplate != null )
             {
                 var runnable = true;
-                if ( CurrentSession.Protocol.HasDispenseSteps() && CurrentSession.PlateLayout.DefaultPlateTemplate.PhysicalSizeZ < 14.0m )
+                if ( CurrentSession.Protocol.HasDispenseSteps() && CurrentSession.PlateLayout.DefaultPlateTemplate.PhysicalSizeZ < ReaderCommonConstants.MIN_PLATE_PHYSICAL_Z_SIZE_FOR_DISPENSING_MM )
                 {
                     var errorInfo = new PreExecutionInformation(PreExecutionInformationType.ProtocolDispenseLowPlate)
                     {
-                        Message = String.Format(Resources.Reader_Domain.RulesErrorDispensePlateTooLow, 14.0m)
+                        Message = String.Format(Resources.Reader_Domain.RulesErrorDispensePlateTooLow, ReaderCommonConstants.MIN_PLATE_PHYSICAL_Z_SIZE_FOR_DISPENSING_MM)
                     };
                     errors.Add(errorInfo);
                     runnable = false;
@@ -330,8 +328,7 @@ namespace Brimerel.MIP.Reader.Domain
                 return true;
             }
 
-            var result = CurrentSession.PlateLayout.HasBlankInAnyPlate();
-            return result;
+            return CurrentSession.PlateLayout.HasBlankInAnyPlate();
         }
 
         protected bool IsPlcSelected()
@@ -487,8 +484,7 @@ namespace Brimerel.MIP.Reader.Domain
             }
             else
             {
-                var wellLocations = (step.GetAncestor(StepType.AreaDefinition) as AreaDefinitionStep).WellLocations;
-                count = wellLocations.Count;
+                count = (step.GetAncestor(StepType.AreaDefinition) as AreaDefinitionStep).WellLocations.Count;
             }
             return count;
         }

@@ -5,7 +5,7 @@ namespace Brimerel.MIP.Reader.Domain
 {
     public class ReaderResultManager : ResultManager
     {
-        public ReaderResultManager(IDomainStepCreator dsc) : base(dsc)
+        public ReaderResultManager(IDomainStepCreator domainStepCreator) : base(domainStepCreator)
         {
         }
         public override IEnumerable<StepType> GetAllowedResultSteps(Step parent = null)
