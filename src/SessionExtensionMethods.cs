@@ -37,8 +37,7 @@ namespace Brimerel.MIP.Reader.Domain
                 foundStep = foundStep.GetMeasurementStepTypeAncestor();
             }
 
-            var ms = foundStep as MeasurementStep;
-            return session.GetWellDiameterPointCount(ms);
+            return session.GetWellDiameterPointCount(foundStep as MeasurementStep);
         }
 
         /// <summary>
@@ -313,7 +312,7 @@ namespace Brimerel.MIP.Reader.Domain
             newSession.User = session.User;
 
             // Setup some mappings of ids -> clone ids for Results and Saved curves
-            int i2;
+            int stepCount;
             Dictionary<Guid, Guid> stepGuidMap = new Dictionary<Guid, Guid>();
             Dictionary<Guid, Guid> sgGuidMap = new Dictionary<Guid, Guid>();
             
@@ -323,8 +322,8 @@ namespace Brimerel.MIP.Reader.Domain
             // Setup mapping of original step guid to cloned step guid for use with XMLData
             if (session.Protocol.ProtocolSteps != null)
             {
-                i2 = session.Protocol.ProtocolSteps.Count();
-                for (int i = 0; i < i2; ++i)
+                stepCount = session.Protocol.ProtocolSteps.Count();
+                for (int i = 0; i < stepCount; ++i)
                 {
                     stepGuidMap.Add(
                         session.Protocol.ProtocolSteps[i].Id,
@@ -339,8 +338,8 @@ namespace Brimerel.MIP.Reader.Domain
                 standardCurveSteps = newSession.Protocol.ResultSteps.Where(r => r.Type == StepType.CurveFit)
                                         .Cast<StandardCurveStep>().ToList();
 
-                i2 = session.Protocol.ResultSteps.Count;
-                for (int i = 0; i < i2; ++i)
+                stepCount = session.Protocol.ResultSteps.Count;
+                for (int i = 0; i < stepCount; ++i)
                 {
                     stepGuidMap.Add(
                         session.Protocol.ResultSteps[i].Id,
@@ -351,30 +350,30 @@ namespace Brimerel.MIP.Reader.Domain
                     if (session.Protocol.ResultSteps[i].Type == StepType.CurveFit
                          || session.Protocol.ResultSteps[i].Type == StepType.DoseResponseCurveFit)
                     {
-                        StandardCurveStep s = session.Protocol.ResultSteps[i] as StandardCurveStep;
-                        DoseResponseStep d = session.Protocol.ResultSteps[i] as DoseResponseStep;
+                        StandardCurveStep standardCurveStep = session.Protocol.ResultSteps[i] as StandardCurveStep;
+                        DoseResponseStep doseResponseStep = session.Protocol.ResultSteps[i] as DoseResponseStep;
 
-                        StandardCurveStep sp = newSession.Protocol.ResultSteps[i] as StandardCurveStep;
-                        DoseResponseStep spp = newSession.Protocol.ResultSteps[i] as DoseResponseStep;
+                        StandardCurveStep clonedStandardCurveStep = newSession.Protocol.ResultSteps[i] as StandardCurveStep;
+                        DoseResponseStep clonedDoseResponseStep = newSession.Protocol.ResultSteps[i] as DoseResponseStep;
 
-                        if (s != null && sp != null)
+                        if (standardCurveStep != null && clonedStandardCurveStep != null)
                         {
-                            for (int j = s.SampleGroups.Count, k = 0; k < j; ++k)
+                            for (int j = standardCurveStep.SampleGroups.Count, k = 0; k < j; ++k)
                             {
-                                if (!sgGuidMap.ContainsKey(s.SampleGroups[k].Id))
+                                if (!sgGuidMap.ContainsKey(standardCurveStep.SampleGroups[k].Id))
                                 {
-                                    sgGuidMap.Add(s.SampleGroups[k].Id, sp.SampleGroups[k].Id);
+                                    sgGuidMap.Add(standardCurveStep.SampleGroups[k].Id, clonedStandardCurveStep.SampleGroups[k].Id);
                                 }
                             }
                         }
 
-                        if (d != null && spp != null)
+                        if (doseResponseStep != null && clonedDoseResponseStep != null)
                         {
-                            for (int j = d.SampleGroups.Count, k = 0; k < j; ++k)
+                            for (int j = doseResponseStep.SampleGroups.Count, k = 0; k < j; ++k)
                             {
-                                if (!sgGuidMap.ContainsKey(d.SampleGroups[k].Id))
+                                if (!sgGuidMap.ContainsKey(doseResponseStep.SampleGroups[k].Id))
                                 {
-                                    sgGuidMap.Add(d.SampleGroups[k].Id, spp.SampleGroups[k].Id);
+                                    sgGuidMap.Add(doseResponseStep.SampleGroups[k].Id, clonedDoseResponseStep.SampleGroups[k].Id);
                                 }
                             }
                         }
@@ -406,21 +405,21 @@ namespace Brimerel.MIP.Reader.Domain
                 xmlData.StepGridSettings.Clear();
                 xmlData.StepInitialGridSettings.Clear();
                 xmlData.SummaryLayout.ColumnFieldSortOrder.Clear();
-                foreach (var dict in originalXmlData.StepGridSettings)
+                foreach (var stepSettings in originalXmlData.StepGridSettings)
                 {          
-                    var foundGuid = stepGuidMap.FirstOrDefault(g => g.Key.Equals(dict.Key)).Value;
-                    if (!xmlData.StepGridSettings.ContainsKey(foundGuid))
+                    var newStepId = stepGuidMap.FirstOrDefault(g => g.Key.Equals(stepSettings.Key)).Value;
+                    if (!xmlData.StepGridSettings.ContainsKey(newStepId))
                     {
-                        xmlData.StepGridSettings.Add(foundGuid, GetUpdatedIds(dict, stepGuidMap, sgGuidMap));
+                        xmlData.StepGridSettings.Add(newStepId, GetUpdatedIds(stepSettings, stepGuidMap, sgGuidMap));
                     }
                 }
 
-                foreach (var dict in originalXmlData.StepInitialGridSettings)
+                foreach (var stepSettings in originalXmlData.StepInitialGridSettings)
                 {
-                    var foundGuid = stepGuidMap.FirstOrDefault(g => g.Key.Equals(dict.Key)).Value;
-                    if (!xmlData.StepInitialGridSettings.ContainsKey(foundGuid))
+                    var newStepId = stepGuidMap.FirstOrDefault(g => g.Key.Equals(stepSettings.Key)).Value;
+                    if (!xmlData.StepInitialGridSettings.ContainsKey(newStepId))
                     {
-                        xmlData.StepInitialGridSettings.Add(foundGuid, GetUpdatedIds(dict, stepGuidMap, sgGuidMap));
+                        xmlData.StepInitialGridSettings.Add(newStepId, GetUpdatedIds(stepSettings, stepGuidMap, sgGuidMap));
                     }
                 }
 
@@ -523,9 +522,9 @@ namespace Brimerel.MIP.Reader.Domain
                             var foundMeasurementsPath = Path.Combine(path, "Measurements.data");
                             if (File.Exists(foundMeasurementsPath))
                             {
-                                using (var fDecoded = new FileStream(foundMeasurementsPath, FileMode.Open, FileAccess.Read))
+                                using (var fileStream = new FileStream(foundMeasurementsPath, FileMode.Open, FileAccess.Read))
                                 {
-                                    using (var sr = new StreamReader(fDecoded, Encoding.UTF8, true))
+                                    using (var sr = new StreamReader(fileStream, Encoding.UTF8, true))
                                     {
                                         foundSession.AddResults(sr, sc);
                                     }
@@ -535,9 +534,9 @@ namespace Brimerel.MIP.Reader.Domain
                             var foundLogPath = Path.Combine(path, "Execution.log");
                             if (File.Exists(foundLogPath))
                             {
-                                using (var fDecoded = new FileStream(foundLogPath, FileMode.Open, FileAccess.Read))
+                                using (var fileStream = new FileStream(foundLogPath, FileMode.Open, FileAccess.Read))
                                 {
-                                    using (var sr = new StreamReader(fDecoded, Encoding.UTF8, true))
+                                    using (var sr = new StreamReader(fileStream, Encoding.UTF8, true))
                                     {
                                         foundSession.AddExecutionLogEntries(sr, sc);
                                     }
@@ -726,7 +725,7 @@ namespace Brimerel.MIP.Reader.Domain
         {
             var well = session.PlateLayout.Plates.First(p => p.Id == mData.PlateId).Wells.First(
                             w => w.WellLocationX == mData.WellX && w.WellLocationY == mData.WellY);
-            var stepId = session.Protocol.ProtocolSteps.First(ps => ps.Id == mData.StepID);
+            var protocolStep = session.Protocol.ProtocolSteps.First(ps => ps.Id == mData.StepID);
             var disabled = false;
             if (disabledHashSet != null && disabledHashSet.Contains(mData.ResultIndex))
             {
@@ -738,7 +737,7 @@ namespace Brimerel.MIP.Reader.Domain
                 Id = mData.ResultId,
                 ResultIndex = mData.ResultIndex,
                 Well = well,
-                ProtocolStep = stepId,
+                ProtocolStep = protocolStep,
                 EmissionWavelength = mData.EmissionWavelength,
                 ExcitationWavelength = mData.ExcitationWavelength,
                 MeasurementValue = mData.MeasurementValue,
@@ -770,30 +769,30 @@ namespace Brimerel.MIP.Reader.Domain
 
             if (sourceSession.Results != null)
             {
-                var plsD = session.Protocol.ProtocolSteps.ToDictionary(k => k.Id);
-                var welsD = session.PlateLayout.GetAllWells().ToDictionary(k => k.Id);
+                var protocolStepsById = session.Protocol.ProtocolSteps.ToDictionary(k => k.Id);
+                var wellsById = session.PlateLayout.GetAllWells().ToDictionary(k => k.Id);
 
-                foreach (var wr in sourceSession.Results)
+                foreach (var sourceResult in sourceSession.Results)
                 {
                     var newResult = new Result
                     {
-                        Id = wr.Id,
-                        ResultIndex = wr.ResultIndex,
-                        Well = welsD[wr.Well.Id],
-                        ProtocolStep = plsD[wr.ProtocolStep.Id],
-                        EmissionWavelength = wr.EmissionWavelength,
-                        ExcitationWavelength = wr.ExcitationWavelength,
-                        MeasurementValue = wr.MeasurementValue,
-                        WellPointX = wr.WellPointX,
-                        WellPointY = wr.WellPointY,
-                        RelativeMeasurementTime = wr.RelativeMeasurementTime,
-                        Iteration = wr.Iteration,
-                        Saturation = wr.Saturation,
-                        NoFilterUsed = wr.NoFilterUsed,
-                        Disabled = wr.Disabled,
-                        DecayTime = wr.DecayTime,
-                        Polarisation = wr.Polarisation,
-                        GFactor = wr.GFactor
+                        Id = sourceResult.Id,
+                        ResultIndex = sourceResult.ResultIndex,
+                        Well = wellsById[sourceResult.Well.Id],
+                        ProtocolStep = protocolStepsById[sourceResult.ProtocolStep.Id],
+                        EmissionWavelength = sourceResult.EmissionWavelength,
+                        ExcitationWavelength = sourceResult.ExcitationWavelength,
+                        MeasurementValue = sourceResult.MeasurementValue,
+                        WellPointX = sourceResult.WellPointX,
+                        WellPointY = sourceResult.WellPointY,
+                        RelativeMeasurementTime = sourceResult.RelativeMeasurementTime,
+                        Iteration = sourceResult.Iteration,
+                        Saturation = sourceResult.Saturation,
+                        NoFilterUsed = sourceResult.NoFilterUsed,
+                        Disabled = sourceResult.Disabled,
+                        DecayTime = sourceResult.DecayTime,
+                        Polarisation = sourceResult.Polarisation,
+                        GFactor = sourceResult.GFactor
                     };
 
                     session.Results.Add(newResult);
@@ -824,53 +823,53 @@ namespace Brimerel.MIP.Reader.Domain
             resultHashOk = false;
             session.Results = new List<Result>();
             const string ResultFileName = "Measurements.data";
-            var e2 = zip.Entries.Find(e => e.FileName.Equals(ResultFileName, StringComparison.InvariantCultureIgnoreCase));
-            if (e2 == null)
+            var measurementsEntry = zip.Entries.Find(e => e.FileName.Equals(ResultFileName, StringComparison.InvariantCultureIgnoreCase));
+            if (measurementsEntry == null)
             {
                 return false;
             }
 
             const string DisabledsFileName = "Disableds.data";
-            var e3 = zip.Entries.Find(e => e.FileName.Equals(DisabledsFileName, StringComparison.InvariantCultureIgnoreCase));
+            var disabledsEntry = zip.Entries.Find(e => e.FileName.Equals(DisabledsFileName, StringComparison.InvariantCultureIgnoreCase));
             var disableds = new List<ulong>();
-            var hashOk3 = true;
-            if (e3 != null)
+            var disabledsHashOk = true;
+            if (disabledsEntry != null)
             {
-                using (Stream stream3 = e3.OpenReader())
+                using (Stream disabledsStream = disabledsEntry.OpenReader())
                 {
-                    HashAlgorithm sha256ForEntity3 = SHA256.Create();
-                    using (var cStream = new CryptoStream(stream3, sha256ForEntity3, CryptoStreamMode.Read))
+                    HashAlgorithm disabledsSha256 = SHA256.Create();
+                    using (var cStream = new CryptoStream(disabledsStream, disabledsSha256, CryptoStreamMode.Read))
                     {
                         using (var sr = new StreamReader(cStream, Encoding.UTF8, true))
                         {
                             string line;
                             while ((line = sr.ReadLine()) != null)
                             {
-                                ulong r;
-                                if (ulong.TryParse(line.TrimEnd(' ', '\r', '\n'), out r))
+                                ulong resultIndex;
+                                if (ulong.TryParse(line.TrimEnd(' ', '\r', '\n'), out resultIndex))
                                 {
-                                    disableds.Add(r);
+                                    disableds.Add(resultIndex);
                                 }
                             }
                         }
 
-                        hashOk3 = CompareHash(sha256ForEntity3.Hash, sc.DisabledHash);
+                        disabledsHashOk = CompareHash(disabledsSha256.Hash, sc.DisabledHash);
                     }
                 }
             }
 
             var disabledsHashSet = new HashSet<ulong>(disableds);
-            using (Stream stream2 = e2.OpenReader())
+            using (Stream measurementsStream = measurementsEntry.OpenReader())
             {
                 HashAlgorithm sha256ForEntity = SHA256.Create();
-                using (var cStream = new CryptoStream(stream2, sha256ForEntity, CryptoStreamMode.Read))
+                using (var cStream = new CryptoStream(measurementsStream, sha256ForEntity, CryptoStreamMode.Read))
                 {
                     using (var sr = new StreamReader(cStream, Encoding.UTF8, true))
                     {
                         session.AddResults(sr, sc, disabledsHashSet);
                     }
 
-                    resultHashOk = hashOk3 && CompareHash(sha256ForEntity.Hash, sc.MeasurementHash);
+                    resultHashOk = disabledsHashOk && CompareHash(sha256ForEntity.Hash, sc.MeasurementHash);
                 }
             }
 
@@ -900,13 +899,13 @@ namespace Brimerel.MIP.Reader.Domain
             hashOk = false;
             session.ExecutionLogs = new List<ExecutionLog>();
             const string LogFileName = "Execution.log";
-            var e = zip.Entries.Find(e2 => e2.FileName.Equals(LogFileName, StringComparison.InvariantCultureIgnoreCase));
-            if (e == null)
+            var logEntry = zip.Entries.Find(entry => entry.FileName.Equals(LogFileName, StringComparison.InvariantCultureIgnoreCase));
+            if (logEntry == null)
             {
                 return false;
             }
 
-            using (Stream stream = e.OpenReader())
+            using (Stream stream = logEntry.OpenReader())
             {
                 HashAlgorithm sha256ForEntity = SHA256.Create();
                 using (var cStream = new CryptoStream(stream, sha256ForEntity, CryptoStreamMode.Read))
@@ -916,13 +915,13 @@ namespace Brimerel.MIP.Reader.Domain
                         session.AddExecutionLogEntries(sr, sc);
                     }
 
-                    var result = sha256ForEntity.Hash;
-                    if (result.Length == sc.LogHash.Length)
+                    var computedHash = sha256ForEntity.Hash;
+                    if (computedHash.Length == sc.LogHash.Length)
                     {
                         hashOk = true;
-                        for (var i = 0; i < result.Length; i++)
+                        for (var i = 0; i < computedHash.Length; i++)
                         {
-                            if (result[i] != sc.LogHash[i])
+                            if (computedHash[i] != sc.LogHash[i])
                             {
                                 hashOk = false;
                                 break;
@@ -1288,13 +1287,13 @@ namespace Brimerel.MIP.Reader.Domain
             var hasLogs = session.ExecutionLogs != null && session.ExecutionLogs.Any();
             if (hasResults | hasLogs)
             {
-                var ztpPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-                Directory.CreateDirectory(ztpPath);
+                var tempFolderPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+                Directory.CreateDirectory(tempFolderPath);
 
                 if (hasResults)
                 {
                     var disabledsList = new List<ulong>();
-                    using (var fileW = new FileStream(Path.Combine(ztpPath, "Measurements.data"), FileMode.Create, FileAccess.Write))
+                    using (var fileW = new FileStream(Path.Combine(tempFolderPath, "Measurements.data"), FileMode.Create, FileAccess.Write))
                     {
                         HashAlgorithm sha256 = SHA256.Create();
                         using (var cryptoStream = new CryptoStream(fileW, sha256, CryptoStreamMode.Write))
@@ -1312,10 +1311,8 @@ namespace Brimerel.MIP.Reader.Domain
                                         disabledsList.Add(resultCounter);
                                     }
                                     
-                                    var plateIndex = sessionContainer.GetPlateIndex(md.PlateId);
-                                    md.PlateIndex = plateIndex;
-                                    var stepIndex = sessionContainer.GetStepIndex(md.StepID);
-                                    md.StepIndex = stepIndex;
+                                    md.PlateIndex = sessionContainer.GetPlateIndex(md.PlateId);
+                                    md.StepIndex = sessionContainer.GetStepIndex(md.StepID);
                                     var line = md.ToCsv() + "\r\n";
                                     var lineArray = Encoding.Default.GetBytes(line);
                                     var convertedLineArray = Encoding.Convert(Encoding.Default, Encoding.UTF8, lineArray);
@@ -1332,14 +1329,14 @@ namespace Brimerel.MIP.Reader.Domain
 
                     if (disabledsList.Any())
                     {
-                        using (var fileW = new FileStream(Path.Combine(ztpPath, "Disableds.data"), FileMode.Create, FileAccess.Write))
+                        using (var fileW = new FileStream(Path.Combine(tempFolderPath, "Disableds.data"), FileMode.Create, FileAccess.Write))
                         {
                             HashAlgorithm sha256 = SHA256.Create();
                             using (var cryptoStream = new CryptoStream(fileW, sha256, CryptoStreamMode.Write))
                             {
-                                foreach (var result in disabledsList)
+                                foreach (var resultIndex in disabledsList)
                                 {
-                                    var line = string.Format(CultureInfo.InvariantCulture, "{0}\r\n", result);
+                                    var line = string.Format(CultureInfo.InvariantCulture, "{0}\r\n", resultIndex);
                                     var lineArray = Encoding.Default.GetBytes(line);
                                     var convertedLineArray = Encoding.Convert(Encoding.Default, Encoding.UTF8, lineArray);
 
@@ -1357,7 +1354,7 @@ namespace Brimerel.MIP.Reader.Domain
 
                 if (hasLogs)
                 {
-                    using (var fileW = new FileStream(Path.Combine(ztpPath, "Execution.log"), FileMode.Create, FileAccess.Write))
+                    using (var fileW = new FileStream(Path.Combine(tempFolderPath, "Execution.log"), FileMode.Create, FileAccess.Write))
                     {
                         HashAlgorithm sha256 = SHA256.Create();
                         using (var cryptoStream = new CryptoStream(fileW, sha256, CryptoStreamMode.Write))
@@ -1366,10 +1363,9 @@ namespace Brimerel.MIP.Reader.Domain
                             {
                                 if (log != null)
                                 {
-                                    var rl = ConvertToRunLogData(log);
-                                    var stepIndex = sessionContainer.GetStepIndex(rl.StepId);
-                                    rl.StepIndex = stepIndex;
-                                    var line = rl.ToCsv() + "\r\n";
+                                    var runLogData = ConvertToRunLogData(log);
+                                    runLogData.StepIndex = sessionContainer.GetStepIndex(runLogData.StepId);
+                                    var line = runLogData.ToCsv() + "\r\n";
                                     var lineArray = Encoding.Default.GetBytes(line);
                                     var convertedLineArray = Encoding.Convert(Encoding.Default, Encoding.UTF8, lineArray);
 
@@ -1383,13 +1379,12 @@ namespace Brimerel.MIP.Reader.Domain
                     }
                 }
 
-                foreach (var af in Directory.GetFiles(ztpPath))
+                foreach (var filePath in Directory.GetFiles(tempFolderPath))
                 {
-                    zFile.Entries.Add(af);
+                    zFile.Entries.Add(filePath);
                 }
 
-                var d = new DirectoryInfo(ztpPath);
-                d.Delete(true);
+                new DirectoryInfo(tempFolderPath).Delete(true);
             }
         }
 
@@ -1405,16 +1400,16 @@ namespace Brimerel.MIP.Reader.Domain
         public static SessionContainer DeserializeSessionContainer(C1ZipFile zip)
         {
             SessionContainer sessionContainer = null;
-            var z = zip.Entries.Find(e => e.FileName.Equals("Header.xml"));
-            if (z != null)
+            var headerEntry = zip.Entries.Find(e => e.FileName.Equals("Header.xml"));
+            if (headerEntry != null)
             {
-                using (Stream stream = z.OpenReader())
+                using (Stream stream = headerEntry.OpenReader())
                 {
                     using (var sr = new StreamReader(stream, Encoding.UTF8, true))
                     {
-                        var xmlS = new XmlSerializer(typeof(SessionContainer), new[] { typeof(SessionContainer.IntGuidPair) });
+                        var serializer = new XmlSerializer(typeof(SessionContainer), new[] { typeof(SessionContainer.IntGuidPair) });
 
-                        sessionContainer = (SessionContainer)xmlS.Deserialize(sr);
+                        sessionContainer = (SessionContainer)serializer.Deserialize(sr);
                         sessionContainer.InitDictionaries();
                     }
                 }
@@ -1440,8 +1435,7 @@ namespace Brimerel.MIP.Reader.Domain
             }
             else
             {
-                var d = SerializationMethods.DataContractDeSerializeFromString<SessionXmlData>(session.XmlData);
-                return d;
+                return SerializationMethods.DataContractDeSerializeFromString<SessionXmlData>(session.XmlData);
             }
         }
 
@@ -1504,10 +1498,10 @@ namespace Brimerel.MIP.Reader.Domain
                         .Where(p => typeof(IEnumerable<Platform.Domain.Entity>).IsAssignableFrom(p.PropertyType))
                         .ToList())
             {
-                var val2 = prop.GetValue(target) as IEnumerable<Platform.Domain.Entity>;
-                if (val2 != null)
+                var entities = prop.GetValue(target) as IEnumerable<Platform.Domain.Entity>;
+                if (entities != null)
                 {
-                    foreach (var val in val2)
+                    foreach (var val in entities)
                     {
                         if (val != null)
                         {
@@ -1527,19 +1521,19 @@ namespace Brimerel.MIP.Reader.Domain
         /// Gets a dictionary where the key is a clone of the id of the current key in the dictionary passed in
         /// and the values are the cloned versions of the values that contain the key
         /// </summary>
-        /// <param name="dict">Dictionary to clone</param>
-        /// <param name="guidMap">Map from original to new guids</param>
+        /// <param name="stepSettings">Dictionary to clone</param>
+        /// <param name="stepGuidMap">Map from original to new guids</param>
         /// <param name="sgGuidMap">Map from sample group original to new guids</param>
         /// <returns>Cloned dictionary</returns>
-        private static Dictionary<Guid, SessionXmlModel> GetUpdatedIds(KeyValuePair<Guid, Dictionary<Guid, SessionXmlModel>> dict, Dictionary<Guid, Guid> guidMap, Dictionary<Guid, Guid> sgGuidMap)
+        private static Dictionary<Guid, SessionXmlModel> GetUpdatedIds(KeyValuePair<Guid, Dictionary<Guid, SessionXmlModel>> stepSettings, Dictionary<Guid, Guid> stepGuidMap, Dictionary<Guid, Guid> sgGuidMap)
         {
-            var dictionary = new Dictionary<Guid, SessionXmlModel>();
-            foreach (var child in dict.Value)
+            var updatedModels = new Dictionary<Guid, SessionXmlModel>();
+            foreach (var child in stepSettings.Value)
             {
                 var newGuid = Guid.Empty;
-                if (guidMap.Keys.Any(g => g.Equals(child.Key)))
+                if (stepGuidMap.Keys.Any(g => g.Equals(child.Key)))
                 {
-                    newGuid = guidMap.FirstOrDefault(g => g.Key.Equals(child.Key)).Value;
+                    newGuid = stepGuidMap.FirstOrDefault(g => g.Key.Equals(child.Key)).Value;
                 }
 
                 if (sgGuidMap.Keys.Any(g => g.Equals(child.Key)))
@@ -1549,11 +1543,11 @@ namespace Brimerel.MIP.Reader.Domain
 
                 if (newGuid != Guid.Empty)
                 {
-                    dictionary.Add(newGuid, child.Value);
+                    updatedModels.Add(newGuid, child.Value);
                 }
             }
 
-            return dictionary;
+            return updatedModels;
         }
 
         /// <summary>
@@ -1600,16 +1594,16 @@ namespace Brimerel.MIP.Reader.Domain
                 }
             }
 
-            var results = session.Protocol.ResultSteps.ToList();
+            var resultSteps = session.Protocol.ResultSteps.ToList();
 
             // Hook up sample group steps
-            results.ForEach(step =>
+            resultSteps.ForEach(step =>
             {
-                List<Guid> newGroups = step.SampleGroups.Select(s => s.Id).ToList();
+                List<Guid> groupIds = step.SampleGroups.Select(s => s.Id).ToList();
                 var groupsToSet = new List<SampleGroup>();
-                foreach (var newGroup in newGroups)
+                foreach (var groupId in groupIds)
                 {
-                    groupsToSet.Add(originalSampleGroups[newGroup]);
+                    groupsToSet.Add(originalSampleGroups[groupId]);
                 }
 
                 step.SampleGroups = groupsToSet;
@@ -1634,10 +1628,10 @@ namespace Brimerel.MIP.Reader.Domain
                 {
                     if (step.Variables[i].Sample != null)
                     {
-                        Sample foundSampleList = samplesDict[step.Variables[i].Sample.Id];
-                        if (foundSampleList != null)
+                        Sample foundSample = samplesDict[step.Variables[i].Sample.Id];
+                        if (foundSample != null)
                         {
-                            step.Variables[i].Sample = foundSampleList;
+                            step.Variables[i].Sample = foundSample;
                         }
                     }
                 }
@@ -1711,20 +1705,20 @@ namespace Brimerel.MIP.Reader.Domain
         /// </returns>
         private static IRunLogData ConvertToRunLogData(ExecutionLog executionLog)
         {
-            var md = new RunLogData();
+            var runLogData = new RunLogData();
 
-            md.Time = executionLog.EntryTime;
-            md.Severity = (Severity)executionLog.Severity;
-            md.Type = (MessageType)executionLog.MessageType;
+            runLogData.Time = executionLog.EntryTime;
+            runLogData.Severity = (Severity)executionLog.Severity;
+            runLogData.Type = (MessageType)executionLog.MessageType;
 
             if (executionLog.StepId != Guid.Empty)
             {
-                md.StepId = executionLog.StepId;
+                runLogData.StepId = executionLog.StepId;
             }
 
-            md.Message = string.IsNullOrWhiteSpace(executionLog.Message) ? string.Empty : executionLog.Message;
+            runLogData.Message = string.IsNullOrWhiteSpace(executionLog.Message) ? string.Empty : executionLog.Message;
 
-            return md;
+            return runLogData;
         }
 
         /// <summary>
@@ -1733,17 +1727,17 @@ namespace Brimerel.MIP.Reader.Domain
         /// <param name="result">
         /// The result.
         /// </param>
-        /// <param name="platesByWellId">
+        /// <param name="plateIdsByWellId">
         /// The plate ids by well id.
         /// </param>
         /// <returns>
         /// The <see cref="IMeasurementData"/>.
         /// </returns>
-        private static IMeasurementData ConvertToMeasurementData(Result result, Dictionary<Guid, Guid> platesByWellId)
+        private static IMeasurementData ConvertToMeasurementData(Result result, Dictionary<Guid, Guid> plateIdsByWellId)
         {
-            var md = new MeasurementData
+            return new MeasurementData
             {
-                PlateId = platesByWellId[result.Well.Id],
+                PlateId = plateIdsByWellId[result.Well.Id],
                 WellX = result.Well.WellLocationX,
                 WellY = result.Well.WellLocationY,
                 WellPointX = result.WellPointX,
@@ -1760,8 +1754,6 @@ namespace Brimerel.MIP.Reader.Domain
                 Polarisation = result.Polarisation,
                 GFactor = result.GFactor
             };
-
-            return md;
         }
 
         /// <summary>
@@ -1787,8 +1779,7 @@ namespace Brimerel.MIP.Reader.Domain
         /// </returns>
         private static Session GetSession(Type[] typeList, C1ZipFile zip, SessionContainer sc, bool getAuditTrails = true, bool getSignatures = true)
         {
-            Session session = null;
-            session = SerializationMethods.DcGetFromZipFile<Session>(zip, "Session.xml", typeList, sc.SessionHash);
+            var session = SerializationMethods.DcGetFromZipFile<Session>(zip, "Session.xml", typeList, sc.SessionHash);
             if (getAuditTrails)
             {
                 // ////////// Add Audit trail to the session
