@@ -16,14 +16,14 @@ namespace Brimerel.MIP.Reader.Domain
         /// Returns string representation of area (layoutData object) or message that conversion is not implemented
         /// for this layout type        
         /// </summary>        
-        /// <param name="layoutDate">Layout data object</param>
+        /// <param name="layoutData">Layout data object</param>
         /// <param name="groupByPlates">Are the wells is grouped by plates</param>
         /// <returns>String representation of the layout or notice that feature is not implemented for the layout type</returns>
-        public static string FormatAreaToString(LayoutData layoutDate, bool groupByPlates = false)
+        public static string FormatAreaToString(LayoutData layoutData, bool groupByPlates = false)
         {
-            if (layoutDate is PlateLayoutData)
+            if (layoutData is PlateLayoutData)
             {
-                PlateLayoutData platesData = layoutDate as PlateLayoutData;
+                PlateLayoutData platesData = layoutData as PlateLayoutData;
                 int plateIndex = 0;
 
                 StringBuilder sb = new StringBuilder();
@@ -48,16 +48,16 @@ namespace Brimerel.MIP.Reader.Domain
             {
                 PlateLayoutData platesData = layout as PlateLayoutData;
 
-                var tempDict = new Dictionary<Guid, Tuple<uint, uint>>();
+                var plateSizes = new Dictionary<Guid, Tuple<uint, uint>>();
 
                 var plateIds = layout.GetQueuedPlates();
                 foreach (Guid plateId in plateIds)
                 {
                     PlateDimensions dimensions = platesData.GetPlateDimensions(plateId);
-                    tempDict[plateId] = new Tuple<uint, uint>(dimensions.Columns, dimensions.Rows);
+                    plateSizes[plateId] = new Tuple<uint, uint>(dimensions.Columns, dimensions.Rows);
                 }
 
-                return DebugHelp.VisualizeArea(platesData.GetAllSelectedWells(), plateIds, tempDict);
+                return DebugHelp.VisualizeArea(platesData.GetAllSelectedWells(), plateIds, plateSizes);
             }
 
             return "(VisualizeArea not implemented for this layout type)";
@@ -97,12 +97,12 @@ namespace Brimerel.MIP.Reader.Domain
             }
         }
 
-        public static void VisualizePlates(PlateLayout plateLayout, IEnumerable<uint?[,]> stuff)
+        public static void VisualizePlates(PlateLayout plateLayout, IEnumerable<uint?[,]> cumulativeVolumes)
         {
             int numberOfPlateLayoutPlates = plateLayout.Plates.Count;
 
             var plateLayoutTemplateType = plateLayout.DefaultPlateTemplate.Type;
-            var cumulList = stuff.ToList();
+            var cumulList = cumulativeVolumes.ToList();
 
             if (numberOfPlateLayoutPlates > 0)
             {

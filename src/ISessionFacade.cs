@@ -61,7 +61,7 @@ namespace Brimerel.MIP.Reader.Domain
         /// </summary>
         Task<bool> StepRemoveNeedsRecalculation(Session session, Guid requesterId);
 
-        Task<bool> SetResultDisable(Session session, List<Guid> resultId, bool disabled);
+        Task<bool> SetResultDisable(Session session, List<Guid> resultIds, bool disabled);
         /// <summary>
         /// This method will cause the <see cref="GetSummaryEvent"/> to return the current Summary.
         /// </summary>

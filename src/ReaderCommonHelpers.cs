@@ -35,8 +35,7 @@ namespace Brimerel.MIP.Reader.Domain
         {
             var enumType = type.GetType();
             var enumName = Enum.GetName(enumType, type);
-            var nameString = enumType.Name;
-            string resourceName = string.Join("_", nameString, enumName);
+            string resourceName = string.Join("_", enumType.Name, enumName);
             return Reader_Domain.ResourceManager.GetString(resourceName);
         }
 

@@ -42,25 +42,25 @@ namespace Brimerel.MIP.Reader.Domain.Summary
             foreach (var sort in columnSort)
             {
                 var column = sort.ColumnField;
-                var orderBy = sort.Order == ColumnSortInfo.SortOrder.Ascending;
+                var ascending = sort.Order == ColumnSortInfo.SortOrder.Ascending;
                 if (result == null)
                 {
-                    result = orderBy
-                        ? item.Rows.OrderBy(x => OrderBy(x, column))
-                        : item.Rows.OrderByDescending(x => OrderBy(x, column));
+                    result = ascending
+                        ? item.Rows.OrderBy(x => GetSortKey(x, column))
+                        : item.Rows.OrderByDescending(x => GetSortKey(x, column));
                 }
                 else
                 {
-                    result = orderBy
-                        ? result.ThenBy(x => OrderBy(x, column))
-                        : result.ThenByDescending(x => OrderBy(x, column));
+                    result = ascending
+                        ? result.ThenBy(x => GetSortKey(x, column))
+                        : result.ThenByDescending(x => GetSortKey(x, column));
                 }
             }
 
             item.Rows = result.ToList();
         }
 
-        private static object OrderBy(IDictionary<string, SummaryCell> row, string field)
+        private static object GetSortKey(IDictionary<string, SummaryCell> row, string field)
         {
             row.TryGetValue(field, out var result);
             return result ?? new SummaryCell(string.Empty);
