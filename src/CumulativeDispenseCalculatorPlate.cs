@@ -198,7 +198,7 @@ namespace Brimerel.MIP.Reader.Domain
                         {
                             IsOverflow = true;
                             if (returnImmediatedly)
-                                break;
+                                return false;
                         }
                     }
                 }                

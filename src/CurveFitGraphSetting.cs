@@ -129,7 +129,7 @@ namespace Brimerel.MIP.Reader.Domain
                 result.Add(DiffProperty.Create("ShowUnknowns", this.ShowUnknowns, other.ShowUnknowns));
                 result.Add(DiffProperty.Create("ShowReplicates", this.ShowReplicates, other.ShowReplicates));
                 result.Add(DiffProperty.Create("Title", this.Title, other.Title));
-                result.Add(DiffProperty.Create("SampleGroups", this.SampleGroup, other.SampleGroup, false));
+                result.Add(DiffProperty.Create("SampleGroup", this.SampleGroup, other.SampleGroup, false));
             }
             return result;
         }

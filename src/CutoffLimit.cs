@@ -63,6 +63,7 @@ namespace Brimerel.MIP.Reader.Domain
             {
                 Props.Add(DiffProperty.Create<Guid>("Id", Id, other.Id));
                 Props.Add(DiffProperty.Create<string>("Name", Name, other.Name));
+                Props.Add(DiffProperty.Create<int>("OrderNum", OrderNum, other.OrderNum));
                 Props.Add(DiffProperty.Create<int>("Color", Color, other.Color));
                 Props.Add(DiffProperty.Create<string>("CategoryName", CategoryName, other.CategoryName));
                 Props.Add(DiffProperty.Create<string>("Formula", Formula, other.Formula));

@@ -58,6 +58,7 @@ public class FluorometricFilterPair : Entity, IExtendedEntity<FluorometricFilter
         if (other != null)
         {
             diffList.Add(DiffProperty.Create("Id", Id, other.Id));
+            diffList.Add(DiffProperty.Create("Name", Name, other.Name));
             diffList.Add(DiffProperty.Create("ExcitationWavelength", ExcitationWavelength, other.ExcitationWavelength));
             diffList.Add(DiffProperty.Create("ExcitationPosition", ExcitationPosition, other.ExcitationPosition));
             diffList.Add(DiffProperty.Create("EmissionWavelength", EmissionWavelength, other.EmissionWavelength));

@@ -1012,7 +1012,7 @@ namespace Brimerel.MIP.Reader.Domain
 
             Sample result = null;
 
-            if (this.CanAddSpecificBlank(sampleId, plateId, blankPoint))
+            if (this.CanAddSpecificBlank(sampleId, plateId, blankPoint, blankId))
             {
                 Sample sample = this.GetSample(sampleId);
                 if (sample != null)

@@ -52,7 +52,8 @@ namespace Brimerel.MIP.Reader.Domain
             return new List<IProperty> {
                 Property.Create<int>("FilterPosition", FilterPosition),
                 Property.Create<int>("Wavelength", Wavelength),
-                Property.Create<int>("Bandwidth", Bandwidth)
+                Property.Create<int>("Bandwidth", Bandwidth),
+                Property.Create<string>("Name", Name)
             };
         }
 

@@ -28,7 +28,7 @@ namespace Brimerel.MIP.Reader.Domain
         [NotMapped]
         [XmlIgnore]
         [IgnoreDataMember]
-        public string Name { get { return "QCItem"; } }
+        public string Name { get { return "QCOrderItem"; } }
 
         /// <summary>
         /// The extract implementation

@@ -1263,6 +1263,7 @@ namespace Brimerel.MIP.Reader.Domain
             if (SerializationMethods.CalculateCrc(zFile, out calcCrc))
             {
                 session.SetCrc32(calcCrc);
+                return true;
             }
 
             return false;

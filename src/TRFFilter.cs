@@ -24,6 +24,7 @@ public class TRFFilter : Entity, IExtendedEntity<TRFFilter>
             Property.Create("FilterPosition", FilterPosition),
             Property.Create("Wavelength", Wavelength),
             Property.Create("Bandwidth", Bandwidth),
+            Property.Create("Name", Name),
         };
     }
 

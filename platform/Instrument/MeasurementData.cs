@@ -154,7 +154,7 @@ namespace Brimerel.MIP.Platform.Instrument
         WellPointY = Csv.Int(f[5]);
         Iteration = Csv.Int(f[6]);
         Saturation = bool.Parse(f[7]);
-        MeasurementValue = Csv.Double(f[8]).Value;
+        MeasurementValue = double.Parse(f[8], CultureInfo.InvariantCulture);
         RelativeMeasurementTime = TimeSpan.FromTicks(long.Parse(f[9], CultureInfo.InvariantCulture));
         ExcitationWavelength = Csv.Int(f[10]);
         EmissionWavelength = Csv.Int(f[11]);

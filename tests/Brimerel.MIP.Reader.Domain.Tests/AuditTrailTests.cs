@@ -98,6 +98,24 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             var step = new ParallelLineAnalysisStep { ResearchData = new ReductionStep { Id = Guid.NewGuid() } };
             var name = Assert.Single(step.Diff(new ParallelLineAnalysisStep { ResearchData = new ReductionStep { Id = Guid.NewGuid() } })).Name;
             Assert.Contains(step.Extract(), p => p.Name == name);
+            Assert.Equal("QCOrderItem", new QCOrderItem().Name);
+        }
+
+        [Fact]
+        public void FiltersLimitsAndGraphSettingsReportEachChangeUnderTheNameExtractGivesIt()
+        {
+            void ChangeIsExtractedUnderItsName(IExtendedEntity entity, IExtendedEntity other)
+            {
+                var name = Assert.Single(entity.Diff(other)).Name;
+                Assert.Contains(entity.Extract(), p => p.Name == name);
+            }
+
+            ChangeIsExtractedUnderItsName(new LuminometricFilter { Name = "Lum" }, new LuminometricFilter { Name = "Lum 2" });
+            ChangeIsExtractedUnderItsName(new TRFFilter { Name = "Eu" }, new TRFFilter { Name = "Tb" });
+            ChangeIsExtractedUnderItsName(new FluorometricFilterPair { Name = "FITC" }, new FluorometricFilterPair { Name = "GFP" });
+            ChangeIsExtractedUnderItsName(new CutoffLimit { OrderNum = 1 }, new CutoffLimit { OrderNum = 2 });
+            ChangeIsExtractedUnderItsName(new CurveFitGraphSetting { SampleGroup = new SampleGroup { Id = Guid.NewGuid() } },
+                new CurveFitGraphSetting { SampleGroup = new SampleGroup { Id = Guid.NewGuid() } });
         }
 
         [Fact]

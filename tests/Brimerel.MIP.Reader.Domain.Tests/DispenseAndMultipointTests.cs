@@ -152,6 +152,12 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             Assert.False(calculator.Dispense(new WellCoordinate(2, 3), 141));
             Assert.True(calculator.IsOverflow);
             Assert.Equal(0u, calculator.GetFreeVolume());
+
+            plate.Wells.Single(w => w.WellLocationX == 5 && w.WellLocationY == 3).Replicate = new ReaderReplicate();
+            var stopping = new CumulativeDispenseCalculatorPlate(plate);
+            stopping.Dispense(new WellCoordinate(2, 3), 200);
+            Assert.False(stopping.Dispense(100));
+            Assert.Equal(0u, stopping.GetDispensedVolume(5, 3));
         }
 
         [Fact]

@@ -109,6 +109,10 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             Assert.True(sample.SpecificBlank.IsSpecificBlank);
             Assert.Equal(new[] { "S1", "S1 Blank" }, manager.SampleNames);
             Assert.Same(manager.GetWell(plateId, new WellCoordinate(0, 0)), manager.GetSampleTopLeft(sample));
+
+            var other = AddUnknown(manager, "S2", 5, 5, 5, 5);
+            Assert.Null(manager.AddSpecificBlank(other.Id, plateId, new WellCoordinate(10, 7), sample.Id));
+            Assert.Equal(new[] { "S1", "S1 Blank", "S2" }, manager.SampleNames);
         }
 
         [Fact]

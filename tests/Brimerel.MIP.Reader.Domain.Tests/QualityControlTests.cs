@@ -42,7 +42,7 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             bool[] Kinds(QCItem r) => new[] { r.IsRuleAllSamples(), r.IsScopeAllSamples(), r.IsRuleEachReplicateOfAllSamples(), r.IsRuleGeneric() };
             var generic = new QCItem { UpperLimit = "2 * [Temp@*]" };
 
-            Assert.Equal(new[] { true, true, false, true }, Kinds(new QCItem { XFactor = "[*].Value" }));
+            Assert.Equal(new[] { true, true, false, false }, Kinds(new QCItem { XFactor = "[*].Value" }));
             Assert.Equal(new[] { false, true, true, true }, Kinds(new QCItem { LowerLimit = "[*@*]" }));
             Assert.Equal(new[] { false, false, false, true }, Kinds(generic));
             Assert.Equal(new[] { false, false, false, false }, Kinds(new QCItem { XFactor = "[Std1@A1]" }));

@@ -78,6 +78,7 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             Assert.Equal(path, loaded.GetLoadedPath());
             Assert.NotEqual(session.Id, loaded.Id);
             Assert.False(loaded.State.HasFlag(SessionState.ReadOnly));
+            Assert.False(new MeasurementData().FromCsv("0,0,0,0,0,0,0,False,,0,450,0,False,,,"));
 
             File.SetAttributes(path, FileAttributes.ReadOnly);
             var readOnly = SessionExtensionMethods.GetSession(path);
@@ -139,6 +140,7 @@ namespace Brimerel.MIP.Reader.Domain.Tests
             Assert.Equal(new[] { 0.5, 1.25 }, again.Results.Select(r => r.MeasurementValue));
             Assert.Equal(new[] { true, false }, again.Results.Select(r => r.Disabled));
             Assert.True(again.CheckCrc(new C1.C1Zip.C1ZipFile(path)));
+            Assert.True(again.SetCrc(new C1.C1Zip.C1ZipFile(path)));
         }
 
         [Fact]
