@@ -785,7 +785,7 @@ namespace Brimerel.MIP.Reader.Domain
 
         // the partial token: "_(*)" for Temperature_(*).R1
         private static string partialTokenEachReplicate = string.Format("{0}{1}{2}", ReaderCommonConstants.VariableNameSeparator, ReaderCommonConstants.VariableNameWildcardAll, DefaultSymbols.VariableBracketRight);
-        private static string partialTokenGeneric = string.Format("{0}{1}{2}", ReaderCommonConstants.VariableNameSeparator, ReaderCommonConstants.VariableNameWildcardAll, DefaultSymbols.VariableBracketRight);
+        private static string partialTokenGeneric = partialTokenEachReplicate;
         private static string partialTokenAllSamples = string.Format("{0}{1}", DefaultSymbols.VariableBracketLeft, ReaderCommonConstants.VariableNameWildcardAll);
     }
 }
